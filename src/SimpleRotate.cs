@@ -1,0 +1,44 @@
+using UnityEngine;
+using System.Collections;
+
+public class SimpleRotate : MonoBehaviour {
+
+	public Vector3 rotateBy;
+	public bool randomRange;
+	public Vector2 rRange;
+	private Transform myTransform;
+	private Vector3 randRot;
+	private float r;
+
+	void Awake () 
+	{
+		myTransform = transform;
+		// With randomRange, rotation starts after a random delay in rRange, which desynchronises
+		// copies.
+		if (randomRange) 
+		{
+			r = Random.Range (rRange.x, rRange.y);
+			randRot = Vector3.zero;
+
+			StartCoroutine(wait ());
+		} 
+		else 
+		{
+			randRot = rotateBy;
+		}
+	}
+
+	IEnumerator wait () 
+	{
+		yield return new WaitForSeconds(r);
+
+		randRot = rotateBy;
+	}
+
+	void Update () 
+	{
+		// Rotates by a fixed amount per frame, so speed depends on frame rate.
+		myTransform.Rotate (randRot);
+
+	}
+}
