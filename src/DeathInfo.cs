@@ -14,7 +14,9 @@ public class DeathInfo
 		Boulder,
 		Log,
 		Drowning,
-		Starving
+		Starving,
+		Trampoline,
+		TrampolineNotSuper
 	}
 
 	public DeathBy deathBy { get; set;}

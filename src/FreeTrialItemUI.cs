@@ -237,10 +237,10 @@ public class FreeTrialItemUI : MonoBehaviour {
 				RewardCoins();
 				SetState( State.PurchaseSuccessful );
 				
-				// The item is first marked unpurchased and unused and then selected; the arguments
-				// are kept as they are.
-				ItemCatalog.singleton.SetItemAsOwned(item.id, purchased: false);
-				ItemCatalog.singleton.SetHasUsedItem(item.id, used: false);
+				// The item is marked owned and used without saving; selecting it then saves all
+				// three.
+				ItemCatalog.singleton.SetItemAsOwned(item.id, savePrefs: false);
+				ItemCatalog.singleton.SetHasUsedItem(item.id, savePrefs: false);
 				ItemCatalog.singleton.SetSelectedItem(item, true);
 				
 				OurGameCenter.PurchasedHat();

@@ -285,7 +285,7 @@ public class GameController : MonoBehaviour {
             }
         }
 
-        else if (goatState == Goat.GoatState.Standing || goatState == Goat.GoatState.Crouching) {
+        else if (goatState == Goat.GoatState.Idle || goatState == Goat.GoatState.Crouching) {
             bool moveUpLeft = false;
             bool moveUpRight = false;
             bool moveDownLeft = false;

@@ -110,7 +110,7 @@ public class LegacyControls : AGoatControls
                         // Left half of the screen means left; the shift halves the width as an
                         // integer.
                         left = touch.position.x < Screen.width >> 1;
-                        if (scheme != ControlSchemes.TapForward_only) {
+                        if (scheme != ControlSchemes.TapForward_plus_Swipe) {
                             // Taps below the goat's height on screen go down; with the default
                             // 0.263, that is the bottom 26.3% of a 1920-high screen, about 505 px.
                             down = touch.position.y < Screen.height * goatPosYScreenPercent; 
@@ -155,7 +155,7 @@ public class LegacyControls : AGoatControls
                     } else {
                         crouchDirection = Character.Direction.UpRight;
                     }
-                } else if (scheme == ControlSchemes.TapForward_only) {
+                } else if (scheme == ControlSchemes.TapForward_plus_Swipe) {
                     Character.Direction goatDirection = GameController.singleton.goat.currentDirection;
                     // A goat already heading down keeps crouching down, since this scheme's taps
                     // never pick the vertical direction.

@@ -23,7 +23,7 @@ public class Score : MonoBehaviour {
     /** Count of coins that the player has at their disposal */
     public int coins { 
         get{
-            return 999888999;
+            return _coins;
         }
         set{
             _coins = value;
@@ -73,7 +73,7 @@ public class Score : MonoBehaviour {
      * Fires the OnScoreChanged event.
      */
     public void RemoveCoins(int amount) {
-        coins += amount;
+        coins -= amount;
         Save();
         if(OnScoreChanged != null) {
             OnScoreChanged(this);
