@@ -1,0 +1,7 @@
+namespace Economy {
+	/// <summary>Told how the server took a batch of tracking events.</summary>
+	public interface RecordEventListener {
+		void OnSuccess();
+		void OnError();
+	}
+}
