@@ -41,8 +41,24 @@ public static class GamePlayer {
         return 1f / rate;
     }
 
+    /// <summary>
+    /// True in the player: frames keep to real time at the game's frame rate, as on a device, so
+    /// real-time waits (the version check's timeout) pass as they would there. Tests run frames
+    /// back to back.
+    /// </summary>
+    public static bool realTime = false;
+
     public static void RunFrames(int count) {
+        Stopwatch clock = Stopwatch.StartNew();
+        double due = 0;
         for (int i = 0; i < count; i++) {
+            if (realTime) {
+                double ahead = due - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) {
+                    Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+                due += FrameLength();
+            }
             Host.RunFrame(FrameLength());
         }
     }
@@ -193,6 +209,7 @@ public static class GamePlayer {
             }
         }
         PlayerPrefs.filePath = prefsFile;
+        realTime = true;
         BuildScene(versionUrl);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
