@@ -105,6 +105,7 @@ public class FreeGiftScreen : MonoBehaviour
         else if (newState == State.WaitingForTap)
         {
             chestButton.interactable = true;
+            backButton.interactable = true;
         }
         else if (newState == State.Opening)
         {
