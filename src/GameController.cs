@@ -285,7 +285,7 @@ public class GameController : MonoBehaviour {
             }
         }
 
-        else if (goatState == Goat.GoatState.Idle || goatState == Goat.GoatState.Crouching) {
+        else if ((goatState == Goat.GoatState.Idle || goatState == Goat.GoatState.Crouching) && goat.currentState == Character.State.Idle) {
             bool moveUpLeft = false;
             bool moveUpRight = false;
             bool moveDownLeft = false;

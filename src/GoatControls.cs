@@ -169,7 +169,7 @@ public class GoatControls : AGoatControls
 				}
 			}
 		}
-		else
+		else if(t.phase != TouchPhase.Canceled && t.phase != TouchPhase.Ended)
 		{
 			Debug.LogWarning("Hmn.. got an UpdateTouch before a StartTouch for fingerId "+fingerId);
 			StartTouch(t);
