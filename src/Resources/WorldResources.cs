@@ -198,9 +198,11 @@ public static class WorldResources {
     static GameObject EnemyPrefab<TView>(string name, DeathInfo.DeathBy deathBy, Enemy.MovementType moveType) where TView : CharacterView {
         Enemy enemy = PrefabParts.Node<Enemy>(name, null);
         enemy.stateFixedUpdateDurations = new Character.StateDurations();
+        // Hops on from each landing without a pause: its view takes a few still frames for stuck.
+        enemy.stateFixedUpdateDurations.prepareForJump = 0;
+        enemy.stateFixedUpdateDurations.prepareForJumpFlat = 0;
         enemy.enemyStateDurations = new Enemy.EnemyStateDurations();
-        // Rests past its prepare and jump (10 + 60 ticks), so each hop starts from Idle.
-        enemy.enemyStateDurations.idle = 80;
+        enemy.enemyStateDurations.idle = 0;
         enemy.aiParams = new Enemy.AI();
         enemy.moveType = moveType;
         enemy.deathBy = deathBy;
@@ -293,10 +295,14 @@ public static class WorldResources {
         if (blockDrop) {
             BlockToyStormTileView view = PrefabParts.Node<BlockToyStormTileView>("View", tile.transform);
             view.killPlayerState = Goat.GoatState.Splat;
-            view.periodicToggleElements = new PeriodicToggleElement[0];
             view.blockDrop = PrefabParts.Node<BlockDrop>("Block", view.transform);
             view.blockDrop.speed = 8f;
             view.blockDrop.waitTime = 1f;
+            // Shown from each cast, it drops in 0.5 s and rests through the perform phase.
+            PeriodicToggleElement drop = new PeriodicToggleElement();
+            drop.elementToToggle = view.blockDrop.gameObject;
+            drop.enableOn = PeriodicToggleElement.Phase.Cast;
+            view.periodicToggleElements = new[] { drop };
         } else {
             StormTileView view = PrefabParts.Node<StormTileView>("View", tile.transform);
             PeriodicToggleElement bolt = new PeriodicToggleElement();
