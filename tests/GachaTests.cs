@@ -10,7 +10,7 @@ public class GachaTests {
             PlayerPrefs.SetInt("coin_count", coins);
             OfferKit.GiftNotReady();
         });
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         TestGame.Do("click GachaBannerButton");
         // The screen sets itself up on its first frame: the coin label shows the balance.
         TestGame.RunUntil(() => TestGame.IsActive("GachaCoinsLabel") && TestGame.TextOf("GachaCoinsLabel") == coins.ToString());

@@ -7,34 +7,11 @@ using Xunit;
 
 /// <summary>Helpers shared by the offer and gacha tests.</summary>
 static class OfferKit {
-    /// <summary>
-    /// Hops down-left (right of the bottom-left button strip) until the goat dies, closes the
-    /// high-score popup and waits for the post-game buttons and banner.
-    /// </summary>
-    public static void DieAndReachPostGame() {
-        TestGame.RunUntil(() => {
-            if (TestGame.goat.currentState == Character.State.Idle) {
-                GamePlayer.Execute("tap 300 100");
-            }
-            Button close = GamePlayer.FindButton("HighScoreCloseButton");
-            if (close != null) {
-                close.onClick.Invoke();
-            }
-            return TestGame.game.currentState == GameController.State.DeadPostGameUI;
-        }, 3000);
-    }
-
-    /// <summary>Clicks the button once it shows and takes clicks (bars and screens animate in).</summary>
-    public static void Click(string name) {
-        TestGame.RunUntil(() => GamePlayer.FindButton(name) != null);
-        TestGame.Do("click " + name);
-    }
-
     /// <summary>Play from the post-game buttons, then die again.</summary>
     public static void PlayAndDie() {
-        Click("PlayButton");
+        TestGame.Click("PlayButton");
         TestGame.RunUntil(() => TestGame.game.currentState == GameController.State.Waiting);
-        DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
     }
 
     /// <summary>Waits for a run set up with the item's goat after a screen or offer switched goats.</summary>
@@ -87,7 +64,7 @@ public class OffersTests {
     [Fact]
     public void AReadyGiftOpensTheScreenWhoseChestGrantsTheRewardAndSchedulesTheNext() {
         TestGame.Boot(null, () => LocalNotificationController.Register());
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Assert.True(TestGame.IsActive("FreeGiftBanner"));
 
         OpenGiftScreen();
@@ -112,7 +89,7 @@ public class OffersTests {
             FreeGiftController.ScheduleNext();
             OfferKit.GiftDueNow();
         });
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         OpenGiftScreen();
         TestGame.Do("click FreeGiftBackButton");
         BackToPostGame();
@@ -122,7 +99,7 @@ public class OffersTests {
         OpenGiftScreen();
         TestGame.Do("click FreeGiftChestButton");
         Assert.Equal(50, Score.singleton.coins);
-        OfferKit.Click("FreeGiftPlayButton");
+        TestGame.Click("FreeGiftPlayButton");
         Assert.False(TestGame.IsActive("FreeGiftTimeLabel"));
         TestGame.RunUntil(() => GamePlayer.FindButton("NotificationsYesButton") != null);
         Assert.Equal("Next free gift in 3 hours", TestGame.TextOf("NotificationsTimeSpanLabel"));
@@ -157,7 +134,7 @@ public class OffersTests {
     [Fact]
     public void BannerShowsAtMostOneOfferInPriorityOrderAndAPassedUpWinPrizeIsSkippedOnce() {
         TestGame.Boot();
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Func<string> shown = () => string.Join(",", Banners.Where(TestGame.IsActive));
         Assert.Equal("FreeGiftBanner", shown());
 
@@ -235,7 +212,7 @@ public class OffersTests {
             OfferKit.GiftNotReady();
             PlayerPrefs.SetInt("free_trial_death_count", 9);
         });
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Assert.True(TestGame.IsActive("FreeTrialOffer"));
         ItemData[] offered = { trial.offerGoat1.itemData, trial.offerGoat2.itemData, trial.offerGoat3.itemData };
         Assert.Equal(3, offered.Distinct().Count());
@@ -250,7 +227,7 @@ public class OffersTests {
     public void FreeTrialPlaysAnOfferedGoatThenOffersItWhereTheStoreAnswersUnpaid() {
         ItemData item = TryTheSecondGoat();
 
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Assert.True(TestGame.IsActive("FreeTrialBuyNow"));
         Assert.Equal("Buy now and get\n250 bonus coins", TestGame.TextOf("FreeTrialBonusCoinsLabel"));
         Assert.Equal(item.name, TestGame.TextOf("FreeTrialGoatNameLabel"));
@@ -272,7 +249,7 @@ public class OffersTests {
         Assert.Equal(coins, Score.singleton.coins);
 
         // Play after the last chance ends the trial with the selected goat.
-        OfferKit.Click("PlayButton");
+        TestGame.Click("PlayButton");
         OfferKit.ReachWaitingWearing(item, false);
         Assert.Equal(FreeTrialItemUI.State.Done, trial.currentState);
     }
@@ -280,7 +257,7 @@ public class OffersTests {
     [Fact]
     public void APaidTrialPurchaseOwnsTheGoatAndFliesTheBonusCoinsInThenPlaysItOnce() {
         ItemData item = TryTheSecondGoat();
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         int coins = Score.singleton.coins;
         int inFlight = WatchToEarnCoinSpawner.coinsInFlight;
         int pressed = 0;
@@ -322,7 +299,7 @@ public class OffersTests {
     public void ProgressiveOfferRunsABonusLevelWithItsGoatThenDebriefsAndRestoresTheGoat() {
         BootForProgressiveOffer();
         ItemData flo = ProgressiveOfferUI.GetFloGoat();
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Assert.Equal("Play a bonus level\nwith Flo", TestGame.TextOf("ProgressiveOfferLabel"));
 
         TestGame.Do("click ProgressiveOfferButton");
@@ -331,12 +308,12 @@ public class OffersTests {
         // Coins picked up on the bonus run.
         Score.singleton.AddCoins(12);
 
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         Assert.False(ProgressiveOfferUI.IsBonusLevel());
         Assert.Equal("Bonus level complete!\n12 coins earned", TestGame.TextOf("ProgressiveBonusCoinsLabel"));
         Assert.Equal(12, Mixpanel.sentEvents.Last(e => e.Key == "progressive_completed").Value["bonus_coins"]);
 
-        OfferKit.Click("PlayButton");
+        TestGame.Click("PlayButton");
         OfferKit.ReachWaitingWearing(flo, false);
         Assert.Equal(ProgressiveOfferUI.State.Done, banners.progressiveOffer.currentState);
     }
@@ -344,7 +321,7 @@ public class OffersTests {
     [Fact]
     public void OnABonusLevelGroundGivesLessGrassAsCoinsAreEarned() {
         BootForProgressiveOffer();
-        OfferKit.DieAndReachPostGame();
+        TestGame.DieAndReachPostGame();
         List<GroundTileLogic> tiles = UnityEngine.Object.FindObjectsOfType<GroundTileLogic>()
             .Where(tile => tile.scoreCollected == 0 && tile.GetPickup() == null).ToList();
         GrassMeter.singleton.AddGrass(-50);

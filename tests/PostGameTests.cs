@@ -24,27 +24,6 @@ static class ShellKit {
             || TestGame.goat.currentState == Character.State.Idle && (TestGame.goat.worldX != x || TestGame.goat.worldZ != z));
     }
 
-    /// <summary>Boots with first play done, so the waiting game shows its play buttons.</summary>
-    public static void BootPastFirstPlay(Action beforeScene = null) {
-        TestGame.Boot(null, () => {
-            PlayerPrefs.SetInt("ftue_hud_complete", 1);
-            if (beforeScene != null) {
-                beforeScene();
-            }
-        });
-    }
-
-    /// <summary>Clicks the button as soon as it shows and takes presses.</summary>
-    public static void Click(string button) {
-        TestGame.RunUntil(() => GamePlayer.FindButton(button) != null);
-        TestGame.Do("click " + button);
-    }
-
-    public static void RunUntilWaiting() {
-        TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.Gameplay
-            && TestGame.game.currentState == GameController.State.Waiting);
-    }
-
     public static bool MusicPlaying() {
         return AppStates.singleton.music.audioSource.isPlaying;
     }

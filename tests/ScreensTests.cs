@@ -76,7 +76,7 @@ public class ScreensTests {
         Assert.Equal(GameController.State.ExitAppConfirmation, TestGame.game.currentState);
         Assert.True(TestGame.IsActive("ExitAppPopup(Clone)"));
 
-        ShellKit.Click("ExitNoButton");
+        TestGame.Click("ExitNoButton");
         Assert.Equal(GameController.State.Waiting, TestGame.game.currentState);
         TestGame.RunUntil(() => !TestGame.IsActive("ExitAppPopup(Clone)"));
         Assert.False(Host.quitRequested);
@@ -86,16 +86,16 @@ public class ScreensTests {
         Assert.Equal(GameController.State.Waiting, TestGame.game.currentState);
 
         TestGame.Do("key Escape");
-        ShellKit.Click("ExitYesButton");
+        TestGame.Click("ExitYesButton");
         Assert.True(Host.quitRequested);
     }
 
     [Fact]
     public void ItemScreenPlaysAnOwnedGoatWithItsSkinTilesetAndMusicAndGoesBack() {
-        ShellKit.BootPastFirstPlay(() => PlayerPrefs.SetInt("owns_night_goat", 1));
+        TestGame.BootPastFirstPlay(() => PlayerPrefs.SetInt("owns_night_goat", 1));
         Assert.True(TestGame.IsActive("ItemsNotification"));
 
-        ShellKit.Click("ItemsButton");
+        TestGame.Click("ItemsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.ItemSelection);
         Assert.True(TestGame.IsActive("ItemSelectionScreen(Clone)"));
         Assert.Equal("Goat", TestGame.TextOf("ItemNameLabel"));
@@ -108,7 +108,7 @@ public class ScreensTests {
         TestGame.Do("click ItemNextButton");
         Assert.Equal("Night Goat", TestGame.TextOf("ItemNameLabel"));
         TestGame.Do("click ItemPlayButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
 
         Assert.True(TestGame.goat.GetComponentInChildren<GoatView>().name.StartsWith("NightGoat"));
         Assert.Equal("night", TilesetCatalog.singleton.activeTilesetId);
@@ -117,11 +117,11 @@ public class ScreensTests {
         Assert.Equal("night_goat", PlayerPrefs.GetString("selected_item_id"));
         Assert.False(TestGame.IsActive("ItemsNotification"));
 
-        ShellKit.Click("ItemsButton");
+        TestGame.Click("ItemsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.ItemSelection);
         Assert.Equal("Night Goat", TestGame.TextOf("ItemNameLabel"));
         TestGame.Do("click ItemBackButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
         Assert.True(TestGame.goat.GetComponentInChildren<GoatView>().name.StartsWith("NightGoat"));
     }
 
@@ -142,29 +142,29 @@ public class ScreensTests {
     /// </summary>
     [Fact]
     public void ItemPartsGoOnTheirNamedBonesAndLeaveWithTheItem() {
-        ShellKit.BootPastFirstPlay(() => {
+        TestGame.BootPastFirstPlay(() => {
             PlayerPrefs.SetInt("owns_party_goat", 1);
             PlayerPrefs.SetInt("owns_gentleman_goat", 1);
             PlayerPrefs.SetString("selected_item_id", "party_goat");
         });
         Assert.Equal("PartyHat:head Scarf:neck Cape:back", OnBones());
 
-        ShellKit.Click("ItemsButton");
+        TestGame.Click("ItemsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.ItemSelection);
         TestGame.Do("click ItemPreviousButton");
         TestGame.Do("click ItemPlayButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
         Assert.Equal("TopHat(Clone):head", OnBones());
     }
 
     /// <summary>Random plays an owned goat and leaves "random" as the selection.</summary>
     [Fact]
     public void RandomPlaysAnOwnedGoat() {
-        ShellKit.BootPastFirstPlay(() => PlayerPrefs.SetInt("owns_night_goat", 1));
-        ShellKit.Click("ItemsButton");
+        TestGame.BootPastFirstPlay(() => PlayerPrefs.SetInt("owns_night_goat", 1));
+        TestGame.Click("ItemsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.ItemSelection);
         TestGame.Do("click ItemRandomButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
 
         string skin = TestGame.goat.GetComponentInChildren<GoatView>().name;
         Assert.Contains(skin, new[] { "DefaultGoat", "NightGoat(Clone)" });
@@ -174,13 +174,13 @@ public class ScreensTests {
 
     [Fact]
     public void MusicPlaysInGameStopsOnTheItemScreenAndPausesWithTheGame() {
-        ShellKit.BootPastFirstPlay();
+        TestGame.BootPastFirstPlay();
         Assert.True(ShellKit.MusicPlaying());
-        ShellKit.Click("ItemsButton");
+        TestGame.Click("ItemsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.ItemSelection);
         Assert.False(ShellKit.MusicPlaying());
         TestGame.Do("click ItemBackButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
         Assert.True(ShellKit.MusicPlaying());
 
         ShellKit.Hop(ShellKit.UpRight);

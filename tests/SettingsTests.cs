@@ -6,8 +6,8 @@ using Xunit;
 
 public class SettingsTests {
     static void OpenSettings(Action beforeScene = null) {
-        ShellKit.BootPastFirstPlay(beforeScene);
-        ShellKit.Click("SettingsButton");
+        TestGame.BootPastFirstPlay(beforeScene);
+        TestGame.Click("SettingsButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.Settings);
     }
 
@@ -50,7 +50,7 @@ public class SettingsTests {
             Cycle("SettingsControlsButton", "SettingsControlsLabel", 5));
 
         TestGame.Do("click SettingsBackButton");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
         Assert.False(TestGame.IsActive("SettingsScreen(Clone)"));
     }
 
@@ -78,7 +78,7 @@ public class SettingsTests {
             TestGame.Do("click SettingsFrameRateButton");
             TestGame.Do("click SettingsControlsButton");
             TestGame.Do("click SettingsBackButton");
-            ShellKit.RunUntilWaiting();
+            TestGame.RunUntilWaiting();
 
             SettingsScreen.SfxEnabled = true;
             AGoatControls.controlScheme = AGoatControls.ControlSchemes.LeftRightTap_plus_Swipe;
@@ -88,7 +88,7 @@ public class SettingsTests {
             Assert.Equal(60, Application.targetFrameRate);
             Assert.Equal(AGoatControls.ControlSchemes.FourWayTap_plus_Swipe, AGoatControls.controlScheme);
 
-            ShellKit.Click("SettingsButton");
+            TestGame.Click("SettingsButton");
             TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.Settings);
             Assert.True(TestGame.IsActive("SettingsSfxOffButton"));
             Assert.True(TestGame.IsActive("SettingsMusicOffButton"));
@@ -146,6 +146,6 @@ public class SettingsTests {
             Assert.True(TestGame.IsActive("SettingsScreen(Clone)"));
         }
         TestGame.Do("key Escape");
-        ShellKit.RunUntilWaiting();
+        TestGame.RunUntilWaiting();
     }
 }

@@ -22,7 +22,7 @@ public class SharingTests {
             }
             return TestGame.game.currentState == GameController.State.DeadHighScore;
         });
-        OfferKit.Click("HighScoreShareButton");
+        TestGame.Click("HighScoreShareButton");
         Assert.Equal("Got a new high score in #MountainGoatMountain before I died by Precipice at 1 meters!" + AppLink, EtceteraAndroid.lastShare);
 
         int before = pending;

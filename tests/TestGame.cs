@@ -85,23 +85,43 @@ static class TestGame {
         return go != null && go.activeInHierarchy;
     }
 
-    /// <summary>Plays from Waiting until the goat dies and the post-game buttons show.</summary>
-    public static void DieAndReachPostGame() {
-        // Hopping down-left off the first chunk drops the goat into nowhere.
-        RunUntil(() => {
-            if (goat.IsAlive() && !goat.IsMoving()) {
-                GamePlayer.Execute("tap 100 100");
+    /// <summary>Boots with first play done, so the waiting game shows its play buttons.</summary>
+    public static void BootPastFirstPlay(Action beforeScene = null) {
+        Boot(null, () => {
+            PlayerPrefs.SetInt("ftue_hud_complete", 1);
+            if (beforeScene != null) {
+                beforeScene();
             }
-            CloseHighScorePopup();
-            return game.currentState == GameController.State.DeadPostGameUI;
-        }, 3000);
+        });
     }
 
-    static void CloseHighScorePopup() {
-        Button close = GamePlayer.FindButton("HighScoreCloseButton");
-        if (close != null && game.currentState == GameController.State.DeadHighScore) {
-            close.onClick.Invoke();
-        }
+    public static void RunUntilWaiting() {
+        RunUntil(() => AppStates.singleton.currentState == AppStates.State.Gameplay
+            && game.currentState == GameController.State.Waiting);
+    }
+
+    /// <summary>Clicks the button once it shows and takes clicks (bars and screens animate in).</summary>
+    public static void Click(string name) {
+        RunUntil(() => GamePlayer.FindButton(name) != null);
+        Do("click " + name);
+    }
+
+    /// <summary>
+    /// Hops down-left (right of the bottom-left button strip, which takes no moves before play
+    /// begins) until the goat dies, closes the high-score popup and waits for the post-game
+    /// buttons and banner.
+    /// </summary>
+    public static void DieAndReachPostGame() {
+        RunUntil(() => {
+            if (goat.currentState == Character.State.Idle) {
+                GamePlayer.Execute("tap 300 100");
+            }
+            Button close = GamePlayer.FindButton("HighScoreCloseButton");
+            if (close != null) {
+                close.onClick.Invoke();
+            }
+            return game.currentState == GameController.State.DeadPostGameUI;
+        }, 3000);
     }
 }
 

@@ -81,8 +81,7 @@ static class Hops {
     /// <summary>Ends the run (the goat hops down-left into nowhere) and plays again.</summary>
     public static void Restart() {
         TestGame.DieAndReachPostGame();
-        TestGame.RunUntil(() => GamePlayer.FindButton("PlayButton") != null);
-        TestGame.Do("click PlayButton");
+        TestGame.Click("PlayButton");
         TestGame.RunUntil(() => TestGame.game.currentState == GameController.State.Waiting);
         TestGame.Frames(2);
     }
