@@ -89,7 +89,10 @@ public static class GamePlayer {
                 Touches(fingers, fingers);
                 break;
             case "key":
-                KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                KeyCode key;
+                if (!Enum.TryParse(words[1], true, out key)) {
+                    return "no key named " + words[1];
+                }
                 Host.PressKey(key);
                 RunFrames(1);
                 Host.ReleaseKey(key);
@@ -128,21 +131,21 @@ public static class GamePlayer {
     /// that differs) and lift there (one frame).
     /// </summary>
     static void Touches(Vector2[] from, Vector2[] to) {
-        SetTouches(from, from, TouchPhase.Began);
+        SetTouches(from, TouchPhase.Began);
         bool moves = false;
         for (int i = 0; i < from.Length; i++) {
             moves |= from[i] != to[i];
         }
         if (moves) {
-            SetTouches(to, from, TouchPhase.Moved);
+            SetTouches(to, TouchPhase.Moved);
         }
-        SetTouches(to, to, TouchPhase.Ended);
+        SetTouches(to, TouchPhase.Ended);
     }
 
-    static void SetTouches(Vector2[] positions, Vector2[] previous, TouchPhase phase) {
+    static void SetTouches(Vector2[] positions, TouchPhase phase) {
         Touch[] touches = new Touch[positions.Length];
         for (int i = 0; i < positions.Length; i++) {
-            touches[i] = new Touch { fingerId = i, position = positions[i], deltaPosition = positions[i] - previous[i], phase = phase, tapCount = 1 };
+            touches[i] = new Touch { fingerId = i, position = positions[i], phase = phase, tapCount = 1 };
         }
         Host.SetTouches(touches);
         RunFrames(1);

@@ -12,10 +12,5 @@ namespace Economy {
 			Debug.Log("RecordEvents succeeded: " + response);
 			Listener.OnSuccess();
 		}
-
-		public void OnError(string message) {
-			Debug.LogWarning("RecordEvents failed: " + message);
-			Listener.OnError();
-		}
 	}
 }

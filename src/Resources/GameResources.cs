@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Registers every prefab the game loads through Resources.Load. Unity would ship them as assets;
 /// here each is built in code, in its plainest working form, the first time it is loaded. The

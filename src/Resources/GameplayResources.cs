@@ -72,7 +72,7 @@ public static class GameplayResources {
         hud.itemsNotification = PrefabParts.Label("ItemsNotification", t, "NEW").gameObject;
         hud.callToActionBanners = BuildBanners(t);
 
-        hud.coinMeterPrefab = BuildCoinMeter();
+        hud.coinMeterPrefab = PrefabParts.CoinMeter("CoinMeter", "CoinsLabel");
         hud.grassMeterPrefab = BuildGrassMeter();
         hud.highScorePopupPrefab = BuildHighScorePopup();
         hud.achievementPopupPrefab = BuildAchievementPopup();
@@ -156,13 +156,6 @@ public static class GameplayResources {
     // ---- The HUD's own prefabs ----
 
     /// <summary>The HUD moves the label (which counts the coins up) under itself.</summary>
-    static UICoinMeter BuildCoinMeter() {
-        UICoinMeter meter = PrefabParts.UINode("CoinMeter", null).AddComponent<UICoinMeter>();
-        meter.label = PrefabParts.Label("CoinsLabel", meter.transform);
-        meter.hudCoins = meter.label.gameObject.AddComponent<HudCoins>();
-        return meter;
-    }
-
     static GrassMeter BuildGrassMeter() {
         GrassMeter meter = PrefabParts.UINode("GrassMeter", null).AddComponent<GrassMeter>();
         Vector2 size = new Vector2(200f, 50f);

@@ -50,14 +50,30 @@ public static class PrefabParts {
         return button;
     }
 
+    /// <summary>
+    /// A coin meter: the label showing the coins, counting up through its HudCoins.
+    /// </summary>
+    public static UICoinMeter CoinMeter(string name, string labelName) {
+        UICoinMeter meter = UINode(name, null).AddComponent<UICoinMeter>();
+        meter.label = Label(labelName, meter.transform, "0");
+        meter.hudCoins = meter.label.gameObject.AddComponent<HudCoins>();
+        return meter;
+    }
+
     public static Animator Animator(string name, Transform parent) {
         return Node<Animator>(name, parent);
     }
 
     public static AudioSource Sound(string name, Transform parent) {
         AudioSource source = Node<AudioSource>(name, parent);
-        source.clip = new AudioClip();
-        source.clip.name = name;
+        source.clip = Clip(name);
         return source;
+    }
+
+    /// <summary>A blank, named clip: the sound's placeholder.</summary>
+    public static AudioClip Clip(string name) {
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        return clip;
     }
 }

@@ -90,8 +90,8 @@ public static class ScreenResources {
         GachaScreen screen = PrefabParts.Node<GachaScreen>("GachaScreen", null);
         Transform t = screen.transform;
         screen.foregroundUIRoot = PrefabParts.UINode("GachaForeground", t).AddComponent<Canvas>();
-        screen.coinMeterPrefab = CoinMeter("GachaCoinMeter", "GachaCoinsLabel");
-        screen.crateOpenSfx = Clip("CrateOpen");
+        screen.coinMeterPrefab = PrefabParts.CoinMeter("GachaCoinMeter", "GachaCoinsLabel");
+        screen.crateOpenSfx = PrefabParts.Clip("CrateOpen");
 
         screen.waitingForTapGroup = PrefabParts.UINode("GachaWaitingGroup", t);
         screen.payCoinsButton = PrefabParts.Button("GachaPayButton", screen.waitingForTapGroup.transform, screen.HandlePayCoinsButtonPressed);
@@ -126,10 +126,10 @@ public static class ScreenResources {
         FreeGiftScreen screen = PrefabParts.Node<FreeGiftScreen>("FreeGiftScreen", null);
         Transform t = screen.transform;
         screen.foregroundUIRoot = PrefabParts.UINode("FreeGiftForeground", t).AddComponent<Canvas>();
-        screen.coinMeterPrefab = CoinMeter("FreeGiftCoinMeter", "FreeGiftCoinsLabel");
+        screen.coinMeterPrefab = PrefabParts.CoinMeter("FreeGiftCoinMeter", "FreeGiftCoinsLabel");
         screen.notificationsPopupPrefab = NotificationsPopupPrefab();
-        screen.chestDropSfx = Clip("ChestDrop");
-        screen.chestOpenSfx = Clip("ChestOpen");
+        screen.chestDropSfx = PrefabParts.Clip("ChestDrop");
+        screen.chestOpenSfx = PrefabParts.Clip("ChestOpen");
 
         screen.topGroup = PrefabParts.Animator("FreeGiftTopGroup", t);
         screen.backButton = PrefabParts.Button("FreeGiftBackButton", t, screen.HandleBackPressed);
@@ -157,17 +157,6 @@ public static class ScreenResources {
         return popup;
     }
 
-    /// <summary>
-    /// A coin meter prefab of its own (not part of the screen): the screen clones it and moves its
-    /// label under the foreground.
-    /// </summary>
-    static UICoinMeter CoinMeter(string name, string labelName) {
-        UICoinMeter meter = PrefabParts.Node<UICoinMeter>(name, null);
-        meter.label = PrefabParts.Label(labelName, meter.transform, "0");
-        meter.hudCoins = meter.label.gameObject.AddComponent<HudCoins>();
-        return meter;
-    }
-
     static FlareReset Flares(string name, Transform parent) {
         FlareReset flares = PrefabParts.UINode(name, parent).AddComponent<FlareReset>();
         flares.flares = new[] {
@@ -175,11 +164,5 @@ public static class ScreenResources {
             PrefabParts.UINode(name + "2", flares.transform).AddComponent<Image>(),
         };
         return flares;
-    }
-
-    static AudioClip Clip(string name) {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
     }
 }

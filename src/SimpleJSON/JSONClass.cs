@@ -65,48 +65,6 @@ namespace SimpleJSON
             m_Dict[aKey] = aItem;
         }
 
-        public override JSONNode Remove(string aKey)
-        {
-            JSONNode tmp;
-            if (!m_Dict.TryGetValue(aKey, out tmp))
-                return null;
-            m_Dict.Remove(aKey);
-            m_Keys.Remove(aKey);
-            return tmp;
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= m_Keys.Count)
-                return null;
-            return Remove(m_Keys[aIndex]);
-        }
-
-        /// <summary>
-        /// Removes the first member holding this very node; returns the argument either way.
-        /// </summary>
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            foreach (string key in m_Keys)
-            {
-                if (ReferenceEquals(m_Dict[key], aNode))
-                {
-                    Remove(key);
-                    break;
-                }
-            }
-            return aNode;
-        }
-
-        public override IEnumerable<JSONNode> Childs
-        {
-            get
-            {
-                foreach (string key in m_Keys)
-                    yield return m_Dict[key];
-            }
-        }
-
         /// <summary>
         /// Yields KeyValuePair&lt;string, JSONNode&gt; in member order.
         /// </summary>

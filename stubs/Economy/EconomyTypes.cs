@@ -15,7 +15,6 @@ namespace Economy {
     }
 
     public enum EconomyErrorCode {
-        NoError,
         BillingUnavailable
     }
 

@@ -20,8 +20,6 @@ namespace UnityEngine {
         [SerializeField]
         private Keyframe[] _keys;
 
-        public AnimationCurve() : this(new Keyframe[0]) { }
-
         public AnimationCurve(params Keyframe[] keys) {
             this.keys = keys;
         }
@@ -33,12 +31,6 @@ namespace UnityEngine {
                 _keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
                 Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
         /// <summary>

@@ -4,13 +4,12 @@ using System.IO;
 
 namespace UnityEngine {
     public enum RuntimePlatform {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+        OSXPlayer = 1, IPhonePlayer = 8, Android = 11
     }
 
     /// <summary>An Android player; OpenURL and Quit are recorded on Host (openedURLs, quitRequested).</summary>
     public static class Application {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
         public static int targetFrameRate { get; set; } = -1;
 

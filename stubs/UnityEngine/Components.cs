@@ -154,9 +154,6 @@ namespace UnityEngine {
 
     /// <summary>Records whether it is playing; a clip never ends by itself.</summary>
     public class AudioSource : Behaviour {
-        /// <summary>The clip last passed to PlayClipAtPoint (stand-in record for the host and tests).</summary>
-        public static AudioClip lastClipPlayedAtPoint { get; private set; }
-
         [SerializeField] private AudioClip _clip;
 
         public AudioClip clip { get { return _clip; } set { _clip = value; } }
@@ -167,15 +164,13 @@ namespace UnityEngine {
         public void Pause() { isPlaying = false; }
         public void UnPause() { isPlaying = true; }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) {
-            lastClipPlayedAtPoint = clip;
-        }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
     public class AudioListener : Behaviour {
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Light : Behaviour {
         [SerializeField] private LightShadows _shadows;

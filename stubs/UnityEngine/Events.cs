@@ -22,14 +22,11 @@ namespace UnityEngine.Events {
             }
             return copy;
         }
-
-        public void RemoveAllListeners() { listeners.Clear(); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         public void Invoke() {
             foreach (Delegate d in listeners.ToArray()) { ((UnityAction)d)(); }

@@ -17,8 +17,6 @@ namespace UnityEngine {
         internal bool activeSelfField = true;
         Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, typeof(Transform), true) { }
 
         /// <summary>A Transform type among components (RectTransform) replaces the plain Transform.</summary>
@@ -92,8 +90,6 @@ namespace UnityEngine {
         }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
-
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
         /// <summary>Depth first, this object first; inactive objects only when includeInactive.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false) {

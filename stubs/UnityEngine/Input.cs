@@ -7,7 +7,6 @@ namespace UnityEngine {
     public struct Touch {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
@@ -15,10 +14,7 @@ namespace UnityEngine {
 
     /// <summary>Unity's key codes (same values); KeyCode.Escape is the Android back button.</summary>
     public enum KeyCode {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        Escape = 27, I = 105, K = 107, L, N = 110, O, T = 116
     }
 
     public static class Input {

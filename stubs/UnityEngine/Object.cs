@@ -20,8 +20,6 @@ namespace UnityEngine {
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        public int GetInstanceID() { return _id; }
-
         public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return _id; }
@@ -88,10 +86,6 @@ namespace UnityEngine {
             return found.ToArray();
         }
 
-        public static T FindObjectOfType<T>() where T : Object {
-            return FindObjectsOfType<T>().FirstOrDefault();
-        }
-
         // ---- Instantiate ----
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
@@ -101,10 +95,6 @@ namespace UnityEngine {
         }
 
         public static Object Instantiate(Object original) { return Clone(original); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-            return Clone(original, position, rotation);
-        }
 
         static Object Clone(Object original, Vector3 position, Quaternion rotation) {
             return Clone(original, root => { root.transform.position = position; root.transform.rotation = rotation; });

@@ -6,8 +6,8 @@ using System.Text.Json;
 
 namespace UnityEngine {
     /// <summary>
-    /// Ints, floats and strings by key, in memory. Setting filePath loads that file when it exists (and is not empty);
-    /// Save writes it (JSON: {"ints":{..},"floats":{..},"strings":{..}}) when filePath is set.
+    /// Ints and strings by key, in memory. Setting filePath loads that file when it exists (and is not empty);
+    /// Save writes it (JSON: {"ints":{..},"strings":{..}}) when filePath is set.
     /// </summary>
     public static class PlayerPrefs {
         static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
@@ -23,19 +23,16 @@ namespace UnityEngine {
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { _values[key] = value; }
-        public static void SetFloat(string key, float value) { _values[key] = value; }
         public static void SetString(string key, string value) { _values[key] = value; }
         public static bool HasKey(string key) { return _values.ContainsKey(key); }
         public static void DeleteKey(string key) { _values.Remove(key); }
-        public static void DeleteAll() { _values.Clear(); }
 
         public static void Save() {
             if (_filePath == null) { return; }
             File.WriteAllText(_filePath, JsonSerializer.Serialize(new {
-                ints = Section<int>(), floats = Section<float>(), strings = Section<string>()
+                ints = Section<int>(), strings = Section<string>()
             }));
         }
 
@@ -52,7 +49,6 @@ namespace UnityEngine {
             _values.Clear();
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path))) {
                 foreach (JsonProperty p in doc.RootElement.GetProperty("ints").EnumerateObject()) { _values[p.Name] = p.Value.GetInt32(); }
-                foreach (JsonProperty p in doc.RootElement.GetProperty("floats").EnumerateObject()) { _values[p.Name] = p.Value.GetSingle(); }
                 foreach (JsonProperty p in doc.RootElement.GetProperty("strings").EnumerateObject()) { _values[p.Name] = p.Value.GetString(); }
             }
         }

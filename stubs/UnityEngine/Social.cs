@@ -6,7 +6,6 @@ using UnityEngine.SocialPlatforms;
 namespace UnityEngine.SocialPlatforms {
     public interface ILocalUser {
         bool authenticated { get; }
-        string id { get; }
         string userName { get; }
         void Authenticate(Action<bool> callback);
     }
@@ -17,7 +16,6 @@ namespace UnityEngine {
     public static class Social {
         class LocalUser : ILocalUser {
             public bool authenticated { get; set; }
-            public string id { get { return authenticated ? "local-player" : ""; } }
             public string userName { get { return authenticated ? "Player" : ""; } }
 
             public void Authenticate(Action<bool> callback) {

@@ -26,29 +26,13 @@ namespace UnityEngine {
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
         /// <summary>The world scale, ignoring the skew a rotated parent with non-uniform scale gives (as in Unity).</summary>
         public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-
-        /// <summary>The direct child of that name, or a path of names ("a/b").</summary>
-        public Transform Find(string name) {
-            Transform t = this;
-            foreach (string part in name.Split('/')) {
-                t = t.children.Find(c => c.name == part);
-                if (t == null) { return null; }
-            }
-            return t;
-        }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -77,8 +61,6 @@ namespace UnityEngine {
             Vector3 inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
             return Divide(Quaternion.Inverse(_localRotation) * (inParent - _localPosition), _localScale);
         }
-
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
         /// <summary>Turns by euler angles (degrees) about its own axes.</summary>
         public void Rotate(Vector3 eulerAngles) { _localRotation = _localRotation * Quaternion.Euler(eulerAngles); }
