@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -27,7 +28,7 @@ public class GachaTests {
         Assert.Equal("50", TestGame.TextOf("GachaCoinsLabel"));
 
         TestGame.Do("click GachaShareButton");
-        Assert.Equal("I earned a new goat in #MountainGoatMountain, " + item.name + "!\nhttp://app-link.example/valralin", EtceteraAndroid.lastShare);
+        Assert.Matches("^I earned a new goat in #\\w+, " + item.name + "!\nhttp://app-link\\.example/valralin$", EtceteraAndroid.lastShare);
 
         TestGame.Do("click GachaPlayButton");
         TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.Gameplay

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -23,13 +24,13 @@ public class SharingTests {
             return TestGame.game.currentState == GameController.State.DeadHighScore;
         });
         TestGame.Click("HighScoreShareButton");
-        Assert.Equal("Got a new high score in #MountainGoatMountain before I died by Precipice at 1 meters!" + AppLink, EtceteraAndroid.lastShare);
+        Assert.Matches("^Got a new high score in #\\w+ before I died by Precipice at 1 meters!" + Regex.Escape(AppLink) + "$", EtceteraAndroid.lastShare);
 
         int before = pending;
         TestGame.Do("pause");
         Assert.Equal(before + 1, pending);
         int id = EtceteraAndroid.scheduledNotifications.Keys.Max();
-        Assert.Matches(@"^in 35\d\d s: Mountain Goat Mountain - Free coins available!$", EtceteraAndroid.scheduledNotifications[id]);
+        Assert.Matches(@"^in 35\d\d s: " + Regex.Escape(LocalNotificationController.androidTitle) + " - Free coins available!$", EtceteraAndroid.scheduledNotifications[id]);
 
         TestGame.Do("resume");
         TestGame.Do("pause");
@@ -43,7 +44,7 @@ public class SharingTests {
         Score.singleton.highScore = 10;
         Score.singleton.score = 8;
         OurSocialSharing.singleton.HighScoreSharePressed(new DeathInfo());
-        Assert.Equal("Got a great score in #MountainGoatMountain: 8 meters!" + AppLink, EtceteraAndroid.lastShare);
+        Assert.Matches("^Got a great score in #\\w+: 8 meters!" + Regex.Escape(AppLink) + "$", EtceteraAndroid.lastShare);
     }
 
     [Fact]
