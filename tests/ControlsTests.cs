@@ -12,8 +12,7 @@ public class ControlsTests {
 
     /// <summary>Boots past first play with the given controls scheme saved, ready for input.</summary>
     static void Boot(AGoatControls.ControlSchemes scheme, Action beforeScene = null) {
-        TestGame.Boot(beforeScene: () => {
-            PlayerPrefs.SetInt("ftue_hud_complete", 1);
+        TestGame.BootPastFirstPlay(() => {
             PlayerPrefs.SetInt("settings_control_scheme", (int)scheme);
             if (beforeScene != null) {
                 beforeScene();

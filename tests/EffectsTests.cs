@@ -83,7 +83,7 @@ public class EffectsTests {
 
     [Fact]
     public void EffectsFlickerBeamStartLateAndSway() {
-        TestGame.Boot(beforeScene: () => PlayerPrefs.SetInt("ftue_hud_complete", 1));
+        TestGame.BootPastFirstPlay();
         // Flips its target every frame at probability 1, from the target's own state.
         GameObject spark = new GameObject("Spark");
         RandomEnableDisable flicker = ComponentsTests.Inactive("Flicker").AddComponent<RandomEnableDisable>();

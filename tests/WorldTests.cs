@@ -9,7 +9,7 @@ public class WorldTests {
     /// follows the real-time version check), so the mountain is the same each run.
     /// </summary>
     static void Boot() {
-        TestGame.Boot(beforeScene: () => PlayerPrefs.SetInt("ftue_hud_complete", 1));
+        TestGame.BootPastFirstPlay();
         UnityEngine.Random.InitState(1);
         TestGame.game.Reset(true);
         // Resetting, then the controls skip their first frame.
