@@ -71,17 +71,32 @@ public class EnemiesTests {
         Assert.DoesNotContain(removed, TestGame.game.characterManager.characters);
     }
 
-    /// <summary>A boulder that comes down on a standing goat kills it outright, with no slow motion.</summary>
-    [Fact]
-    public void EnemyLandingOnAStandingGoatKillsItOutright() {
-        // The goat's first move, into the obstacle, begins play without leaving (0, 0); boulders
-        // come from (1, 1) down one way or the other.
-        Hops.Boot(start => Hops.SetTile(start, 1, 0, "obstacle"), () => Spawning("boulder", 1, 1, 60, "dl", "dr"), true);
-        Hops.Hop("ur");
+    /// <summary>
+    /// A boulder that comes down on a goat kills it outright, with no slow motion: standing, or
+    /// hopping up into it from below; a goat hit mid-hop stays dead when its jump would land.
+    /// </summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void EnemyLandingOnAGoatKillsItOutright(bool midHop) {
+        if (midHop) {
+            // The first move begins play; the boulder spawns at (2, 0) and hops down onto (1, 0).
+            Hops.Boot(null, () => Spawning("boulder", 2, 0, 1000, "dl"), true);
+            Hops.Tap("ur");
+        } else {
+            // The goat's first move, into the obstacle, begins play without leaving (0, 0);
+            // boulders come from (1, 1) down one way or the other.
+            Hops.Boot(start => Hops.SetTile(start, 1, 0, "obstacle"), () => Spawning("boulder", 1, 1, 60, "dl", "dr"), true);
+            Hops.Hop("ur");
+        }
         TestGame.RunUntil(() => !TestGame.goat.IsAlive(), 1500);
+        Assert.Equal(Character.State.Dying, TestGame.goat.currentState);
+        TestGame.Frames(120);
         Assert.Equal(Goat.GoatState.Dead, TestGame.goat.currentGoatState);
         Assert.Equal(DeathInfo.DeathBy.Boulder, TestGame.game.deathInfo.deathBy);
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, Score.singleton.score);
+        Assert.True(TestGame.IsActive("Tombstone(Clone)"));
     }
 
     /// <summary>

@@ -206,6 +206,7 @@ public static class WorldResources {
         enemy.aiParams = new Enemy.AI();
         enemy.moveType = moveType;
         enemy.deathBy = deathBy;
+        enemy.killPlayerState = Goat.GoatState.Splat;
         enemy.collisionRadius = 0.4f;
         enemy.bounceSFX = new[] { PrefabParts.Sound("Bounce", enemy.transform) };
         enemy.splashSFX = PrefabParts.Sound("Splash", enemy.transform);
