@@ -238,7 +238,7 @@ public class GameController : MonoBehaviour {
             SetState(State.ExitAppConfirmation);
         } 
         else if (_currentState == State.DeadPostGameUI && AndroidUtil.BackPressed()) {
-            HandleOnPlayPressed();
+            _hud.HandlePlayButtonPressed();
         }
         else if (_currentState == State.ExitAppConfirmation && AndroidUtil.BackPressed()) {
             SetState(State.Waiting);

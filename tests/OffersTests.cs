@@ -295,8 +295,11 @@ public class OffersTests {
         });
     }
 
-    [Fact]
-    public void ProgressiveOfferRunsABonusLevelWithItsGoatThenDebriefsAndRestoresTheGoat() {
+    /// <summary>Play, or the back button on the post-game screen, ends the offer.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ProgressiveOfferRunsABonusLevelWithItsGoatThenDebriefsAndRestoresTheGoat(bool back) {
         BootForProgressiveOffer();
         ItemData flo = ProgressiveOfferUI.GetFloGoat();
         TestGame.DieAndReachPostGame();
@@ -313,7 +316,8 @@ public class OffersTests {
         Assert.Equal("Bonus level complete!\n12 coins earned", TestGame.TextOf("ProgressiveBonusCoinsLabel"));
         Assert.Equal(12, Mixpanel.sentEvents.Last(e => e.Key == "progressive_completed").Value["bonus_coins"]);
 
-        TestGame.Click("PlayButton");
+        TestGame.RunUntil(() => GamePlayer.FindButton("PlayButton") != null);
+        TestGame.Do(back ? "key Escape" : "click PlayButton");
         OfferKit.ReachWaitingWearing(flo, false);
         Assert.Equal(ProgressiveOfferUI.State.Done, banners.progressiveOffer.currentState);
     }
