@@ -448,6 +448,7 @@ public class HUD : MonoBehaviour {
             androidGooglePlayButton.interactable = true;
 
             if (success) {
+                OurTracking.SetUser(Social.localUser.userName);
                 androidLeaderboardButtonRoot.SetActive(true);
                 androidAchievementsButtonRoot.SetActive(true);
                 androidGooglePlayButtonRoot.SetActive(false);

@@ -38,17 +38,13 @@ public class ServicesTests {
     }
 
     /// <summary>
-    /// A returning player (alias saved by an earlier sign-in) is signed in at boot; a new one is
-    /// offered the sign-in button after a run, then the leaderboard and achievements.
+    /// A new player is offered the sign-in button after a run; signing in there shows the
+    /// leaderboard and achievements and is remembered: the next launch signs the player in again.
     /// </summary>
     [Fact]
     public void LeaderboardButtonsFollowTheSignInState() {
-        Mixpanel.DistinctID = null;
-        TestGame.Boot(null, () => PlayerPrefs.SetString("GameCenterAlias", "Player"));
-        Assert.True(Social.localUser.authenticated);
-        Assert.Equal("Player", Mixpanel.DistinctID);
-
-        TestGame.Boot();
+        string prefs = Path.GetTempFileName();
+        TestGame.Boot(null, () => PlayerPrefs.filePath = prefs);
         Assert.False(Social.localUser.authenticated);
         RunToPostGame(downLeft);
         Assert.True(TestGame.IsActive("GooglePlayButton"));
@@ -56,6 +52,14 @@ public class ServicesTests {
 
         TestGame.Do("click GooglePlayButton");
         Assert.True(Social.localUser.authenticated);
+        Assert.False(TestGame.IsActive("GooglePlayButton"));
+
+        Mixpanel.DistinctID = null;
+        TestGame.Boot(null, () => PlayerPrefs.filePath = prefs);
+        File.Delete(prefs);
+        Assert.True(Social.localUser.authenticated);
+        Assert.Equal("Player", Mixpanel.DistinctID);
+        RunToPostGame(downLeft);
         Assert.False(TestGame.IsActive("GooglePlayButton"));
         TestGame.Do("click AndroidLeaderboardButton");
         TestGame.Do("click AchievementsButton");
