@@ -75,6 +75,7 @@ public class SettingsTests {
             OpenSettings(prefs);
             TestGame.Do("click SettingsSfxOnButton");
             TestGame.Do("click SettingsMusicOnButton");
+            TestGame.Do("click SettingsQualityButton");
             TestGame.Do("click SettingsFrameRateButton");
             TestGame.Do("click SettingsControlsButton");
             TestGame.Do("click SettingsBackButton");
@@ -93,6 +94,7 @@ public class SettingsTests {
             Assert.True(TestGame.IsActive("SettingsSfxOffButton"));
             Assert.True(TestGame.IsActive("SettingsMusicOffButton"));
             Assert.Equal("Frame Rate: 60", TestGame.TextOf("SettingsFrameRateLabel"));
+            Assert.Equal("Quality: Fastest", TestGame.TextOf("SettingsQualityLabel"));
             Assert.Equal("4-way tap + swipe", TestGame.TextOf("SettingsControlsLabel"));
         } finally {
             File.Delete(file);

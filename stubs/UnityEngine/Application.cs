@@ -54,14 +54,12 @@ namespace UnityEngine {
         public static float value { get { return (float)(_random.Next() / (double)(int.MaxValue - 1)); } }
     }
 
-    /// <summary>The project's three levels; Fantastic until set.</summary>
+    /// <summary>The project's three levels; Fantastic until set. Kept with the PlayerPrefs, as Unity keeps it between launches.</summary>
     public static class QualitySettings {
-        static int _level = 2;
+        const string Key = "UnityGraphicsQuality";
 
         public static string[] names { get { return new[] { "Fastest", "Normal", "Fantastic" }; } }
-        public static int GetQualityLevel() { return _level; }
-        public static void SetQualityLevel(int index) { _level = Math.Max(0, Math.Min(index, 2)); }
-
-        internal static void Reset() { _level = 2; }
+        public static int GetQualityLevel() { return PlayerPrefs.GetInt(Key, 2); }
+        public static void SetQualityLevel(int index) { PlayerPrefs.SetInt(Key, Math.Max(0, Math.Min(index, 2))); }
     }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine {
             Screen.width = 1080;
             Screen.height = 1920;
             Application.targetFrameRate = -1;
-            QualitySettings.Reset();
             Random.InitState(0);
             GUI.color = Color.white;
             Social.Reset();
