@@ -233,7 +233,7 @@ public class OurTracking : MonoBehaviour {
         { "coins", OurGameCenter.CoinsEarned() },
         { "controls", AGoatControls.controlScheme },
         { "framerate", AppStates.singleton.frameRate },
-        { "music", PlayerPrefs.GetInt("music") },
+        { "music", PlayerPrefs.GetInt("music", 1) },
         { "shadows", PlayerPrefs.GetInt("shadows", 1) },
         { "lastchunkname", deathInfo.lastChunkName },
         { "lastchunkdifficulty", deathInfo.lastChunkDifficulty }

@@ -136,6 +136,7 @@ public class ServicesTests {
         Assert.Equal(0, death["altitude"]);
         Assert.Equal(0, death["coins"]);
         Assert.Equal(AGoatControls.controlScheme, death["controls"]);
+        Assert.Equal(1, death["music"]);
         Assert.Contains(Calls(calls), c => c.name == "game_actions" && (string)c.data["kingdom"] == "death"
             && (string)c.data["family"] == "Precipice");
         Assert.Contains(Calls(calls), c => c.method == "LogEconomy" && c.name == "coins" && c.amount == 0);
