@@ -165,7 +165,8 @@ public static class GamePlayer {
 
     /// <summary>
     /// What the screen holds: states, the goat, score and coins, active labels and buttons, the
-    /// last OnGUI labels and what the device stand-ins were last asked.
+    /// last OnGUI labels, the music and the sounds played since the last show, and what the device
+    /// stand-ins were last asked.
     /// </summary>
     public static string Show() {
         StringBuilder s = new StringBuilder();
@@ -195,6 +196,14 @@ public static class GamePlayer {
         foreach (string label in Host.guiLabels) {
             s.AppendLine("GUI: " + label);
         }
+        string music = "";
+        foreach (MusicController controller in UnityEngine.Object.FindObjectsOfType<MusicController>()) {
+            AudioSource source = controller.audioSource;
+            music = source.clip.name + (source.isPlaying ? " playing" : source.isPaused ? " paused" : " stopped");
+        }
+        s.AppendLine("Music: " + music);
+        s.AppendLine("Sounds: " + string.Join(", ", Host.soundsPlayed.FindAll(name => !music.StartsWith(name + " "))));
+        Host.soundsPlayed.Clear();
         s.AppendLine("Alert: " + EtceteraAndroid.lastAlert);
         s.AppendLine("Share: " + EtceteraAndroid.lastShare);
         s.AppendLine("Opened URL: " + (Host.openedURLs.Count > 0 ? Host.openedURLs[Host.openedURLs.Count - 1] : ""));

@@ -152,19 +152,23 @@ namespace UnityEngine {
     public class AudioClip : Object {
     }
 
-    /// <summary>Records whether it is playing; a clip never ends by itself.</summary>
+    /// <summary>
+    /// Records whether it is playing or paused (isPaused: stand-in API); a clip never ends by itself.
+    /// Play and PlayClipAtPoint add the clip's name to Host.soundsPlayed.
+    /// </summary>
     public class AudioSource : Behaviour {
         [SerializeField] private AudioClip _clip;
 
         public AudioClip clip { get { return _clip; } set { _clip = value; } }
         public bool isPlaying { get; private set; }
+        public bool isPaused { get; private set; }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = true; }
+        public void Play() { isPlaying = true; isPaused = false; Host.soundsPlayed.Add(_clip != null ? _clip.name : ""); }
+        public void Stop() { isPlaying = false; isPaused = false; }
+        public void Pause() { isPaused = isPlaying || isPaused; isPlaying = false; }
+        public void UnPause() { isPlaying = true; isPaused = false; }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { Host.soundsPlayed.Add(clip != null ? clip.name : ""); }
     }
 
     public class AudioListener : Behaviour {

@@ -17,7 +17,8 @@ namespace UnityEngine {
     /// <item>PressKey(key) — GetKeyDown for the next frame, GetKey until ReleaseKey(key).</item>
     /// <item>SendApplicationPause(paused), SendApplicationQuit() — OnApplicationPause(bool) /
     /// OnApplicationQuit to every active, enabled MonoBehaviour (quit then saves PlayerPrefs, as Unity does).</item>
-    /// <item>quitRequested (Application.Quit), openedURLs (Application.OpenURL), guiLabels (the last OnGUI pass).</item>
+    /// <item>quitRequested (Application.Quit), openedURLs (Application.OpenURL), guiLabels (the last OnGUI pass),
+    /// soundsPlayed (the clip names of AudioSource.Play and PlayClipAtPoint; the host clears it).</item>
     /// <item>liveObjects — every live GameObject, active or not, in creation order; prefab assets are
     /// never in it. (Object.FindObjectsOfType returns only the active ones, as in Unity.)</item>
     /// </list>
@@ -28,6 +29,7 @@ namespace UnityEngine {
         public static bool quitRequested;
         public static readonly List<string> openedURLs = new List<string>();
         public static readonly List<string> guiLabels = new List<string>();
+        public static readonly List<string> soundsPlayed = new List<string>();
         static double _fixedBacklog;
 
         public static IReadOnlyList<GameObject> liveObjects { get { return GameObject.live; } }
@@ -56,6 +58,7 @@ namespace UnityEngine {
             quitRequested = false;
             openedURLs.Clear();
             guiLabels.Clear();
+            soundsPlayed.Clear();
         }
 
         public static void RunFrame(float seconds) {
