@@ -196,13 +196,12 @@ public static class GamePlayer {
         foreach (string label in Host.guiLabels) {
             s.AppendLine("GUI: " + label);
         }
-        string music = "";
+        AudioSource music = null;
         foreach (MusicController controller in UnityEngine.Object.FindObjectsOfType<MusicController>()) {
-            AudioSource source = controller.audioSource;
-            music = source.clip.name + (source.isPlaying ? " playing" : source.isPaused ? " paused" : " stopped");
+            music = controller.audioSource;
         }
-        s.AppendLine("Music: " + music);
-        s.AppendLine("Sounds: " + string.Join(", ", Host.soundsPlayed.FindAll(name => !music.StartsWith(name + " "))));
+        s.AppendLine("Music: " + (music == null ? "" : music.clip.name + (music.isPlaying ? " playing" : music.isPaused ? " paused" : " stopped")));
+        s.AppendLine("Sounds: " + string.Join(", ", Host.soundsPlayed.FindAll(name => music == null || name != music.clip.name)));
         Host.soundsPlayed.Clear();
         s.AppendLine("Alert: " + EtceteraAndroid.lastAlert);
         s.AppendLine("Share: " + EtceteraAndroid.lastShare);
