@@ -74,7 +74,7 @@ public class GoatControls : AGoatControls
 			// Remove array here - what is left at the end, are the touches we didn't get updates on,
 			// and should be processed as completed/ended.
 			// This should also happen the same exact frame in between updates, when an active touch is added.
-			lastFrameTouches.Remove(t);
+			lastFrameTouches.RemoveAll(last => last.fingerId == t.fingerId);
 		}
 
 		// all the previous frame's touches that weren't updated this frame are all ended
@@ -157,9 +157,9 @@ public class GoatControls : AGoatControls
 
 				// even if we're in "release to jump" mode, we need to let go things like crouch the moment a swipe threshold is met
 				int shortDimension = Mathf.Min(Screen.width, Screen.height);
-				// A squared pixel distance is compared with a linear length here, e.g. 1080 * 0.1
-				// = 108 means a drag of only about 10.4 pixels.
-				if(Vector2.SqrMagnitude(p0-pN) >= (shortDimension*minDragToSwipeScreenPercent))
+				// A drag of 10% of the short side swipes, e.g. 108 pixels on a 1080 wide screen.
+				float minDrag = shortDimension*minDragToSwipeScreenPercent;
+				if(Vector2.SqrMagnitude(p0-pN) >= (minDrag*minDrag))
 				{
 					SwipeCommandVector(p0, pN);
 					// History is cleared so one drag yields one swipe; the finger's later moves

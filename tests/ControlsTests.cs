@@ -34,6 +34,9 @@ public class ControlsTests {
         if (words[0] == "tap") {
             return "tap " + At(words[1]);
         }
+        if (words.Length > 2) {
+            return gesture;
+        }
         int dx = words[1][1] == 'L' ? -200 : 200;
         int dy = words[1][0] == 'D' ? -200 : 200;
         return "swipe 540 1000 " + (540 + dx) + " " + (1000 + dy);
@@ -94,11 +97,23 @@ public class ControlsTests {
         });
         Assert.NotNull(TestGame.game.GetComponentInChildren<GoatControls>());
 
-        // Taps go down only in the lowest quarter; a swipe goes where it points.
-        foreach (string step in new[] { "tap UR=UR", "tap UL=UL", "tap DL=DL", "swipe DR=DR", "swipe UL=UL" }) {
+        // Taps go down only in the lowest quarter; a swipe goes where it points; a 20 px drift is a tap.
+        foreach (string step in new[] { "tap UR=UR", "tap UL=UL", "tap DL=DL", "swipe DR=DR", "swipe UL=UL", "swipe 300 1000 320 980=UL" }) {
             string[] parts = step.Split('=');
             Assert.True(parts[1] == Hop(parts[0]), step);
         }
+
+        // A finger held still is one tap when it lifts.
+        Goat goat = TestGame.goat;
+        int x = goat.worldX;
+        Touch touch = new Touch { fingerId = 0, position = new Vector2(800, 1000), phase = TouchPhase.Began, tapCount = 1 };
+        for (int i = 0; i < 12; i++) {
+            Host.SetTouches(touch);
+            TestGame.Frames(1);
+            touch.phase = i < 10 ? TouchPhase.Stationary : TouchPhase.Ended;
+        }
+        TestGame.Frames(120);
+        Assert.Equal(x + 1, goat.worldX);
     }
 
     [Fact]
