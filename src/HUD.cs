@@ -232,16 +232,14 @@ public class HUD : MonoBehaviour {
     }
 
     /// <summary>
-    /// While the overlay still exists it is only told to hide; the flag is saved on a later call
-    /// once the reference has been cleared.
+    /// Hides the overlay and drops it, so Reset does not show it again, and saves the flag.
     /// </summary>
     public void SetFtueComplete() {
         if (ftueOverlay != null) {
             ftueOverlay.HideAll();
+            ftueOverlay = null;
         }
-        else {
-            PlayerPrefs.SetInt("ftue_hud_complete", 1);
-        }
+        PlayerPrefs.SetInt("ftue_hud_complete", 1);
     }
 
     void Update() {

@@ -72,6 +72,20 @@ public class PostGameTests {
         Assert.Null(TestGame.Find("TombstoneCloud(Clone)"));
     }
 
+    /// <summary>A first play that ends on its first hop ends first play: no hints, the altitude and buttons show.</summary>
+    [Fact]
+    public void TheFirstDeathEndsFirstPlayEvenOnTheFirstHop() {
+        TestGame.Boot();
+        TestGame.DieAndReachPostGame();
+        TestGame.Click("PlayButton");
+        TestGame.RunUntilWaiting();
+        TestGame.Frames(30);
+
+        Assert.False(TestGame.IsActive("FtueOverlay(Clone)"));
+        Assert.Equal("Alt 0m", TestGame.TextOf("ScoreLabel"));
+        Assert.NotNull(GamePlayer.FindButton("ItemsButton"));
+    }
+
     /// <summary>
     /// A starving goat dies where it stands: a tombstone on a plain tile, a cloud marker over a
     /// sinking one.
