@@ -104,14 +104,13 @@ namespace UnityEngine {
     }
 
     /// <summary>
-    /// URL-encoded form fields. headers is one dictionary kept with the form, so headers added to it
-    /// are sent with it.
+    /// URL-encoded form fields. headers is read-only, as the engine documents it: each read builds a
+    /// new dictionary with the form's Content-Type.
     /// </summary>
     public class WWWForm {
         private readonly List<string> _fields = new List<string>();
-        private readonly Dictionary<string, string> _headers = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 
-        public Dictionary<string, string> headers { get { return _headers; } }
+        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 
         public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", _fields)); } }
 

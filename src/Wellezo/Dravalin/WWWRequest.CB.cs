@@ -79,17 +79,19 @@ namespace Wellezo.Dravalin
 					form.AddField(entry.Key, entry.Value);
 				}
 
-				// CreateRequest ignores this.headers when a form is used, so the headers must be
-				// copied onto the form here.
+				// form.headers hands out a new copy on each read, so the form's headers and these
+				// go into one copy, which becomes this.headers and goes out with the form's data.
+				Dictionary<string, string> formHeaders = form.headers;
 				if (this.headers != null) {
 					
 					foreach (KeyValuePair<string, string> entry in this.headers) {
 						
-						form.headers.Add(entry.Key, entry.Value);
+						formHeaders[entry.Key] = entry.Value;
 					}
 				}
+				this.headers = formHeaders;
 
-				this.InternalStartRequest(this.url, null, form, onComplete);
+				this.InternalStartRequest(this.url, form.data, onComplete);
 
 			} else {
 				this.InternalStartRequest(this.url, null, onComplete);
@@ -271,6 +273,7 @@ namespace Wellezo.Dravalin
 				yield return this.request;
 			}
 			this.request.Dispose();
+			this.requestInProgress = false;
 			
 			onComplete	= null;
 		}
