@@ -128,7 +128,7 @@ public class AppStates : MonoBehaviour {
         }
 
         // Hiding first means only the new state's screen is visible; states that assign no screen
-        // leave the previous one hidden but still referenced.
+        // leave the previous one hidden (LoadingTileset and SwitchingItem drop the reference).
         if (currentScreen != null) {
             currentScreen.SetActive (false);
         }
@@ -214,7 +214,7 @@ public class AppStates : MonoBehaviour {
 
             OurTracking.SendEvent("requiresupdate");
         } else if (newState == State.LoadingTileset || newState == State.SwitchingItem) {
-        
+            currentScreen = null;
         } else if (newState == State.Gameplay) {
             music.UpdateMusicState();
 
