@@ -61,7 +61,7 @@ public class GameCamera : MonoBehaviour {
 			goatpos.y -= goat.jumpOffsetY;
 
 			if( goat.previousState == Goat.State.JumpWithoutTarget && goat.targetTile != null ) {
-				float start = goatpos.x + goatpos.z;
+				float start = goatpos.y;
 				float end = goat.targetTile.transform.position.y;
 				// Jump progress is shifted to run from -0.5 to 0.5, so mapped runs from -1 to 1
 				// and is 0 halfway through the jump.
