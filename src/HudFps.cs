@@ -17,9 +17,9 @@ public class HudFps : MonoBehaviour {
 	void Update()
 	{
 		timeLeft -= Time.deltaTime;
-		// Averages per-frame rates, not frames over elapsed time; scaling by timeScale reads zero
-		// while paused.
-		accum += Time.timeScale / Time.deltaTime;
+		// Averages per-frame rates, not frames over elapsed time; a paused frame (deltaTime 0)
+		// counts as zero.
+		accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
 		++frames;
 
 		if (timeLeft <= 0.0)
@@ -34,7 +34,8 @@ public class HudFps : MonoBehaviour {
 
 	void OnGUI()
 	{
-		// GUI.color is never reset, so once red or yellow the label stays tinted.
+		// Red or yellow for the label alone; the colour is put back after it.
+		Color color = GUI.color;
 		if (fps < 20)
 			GUI.color = Color.red;
 		else if (fps < 30)
@@ -43,5 +44,6 @@ public class HudFps : MonoBehaviour {
 		GUILayout.BeginArea(new Rect(Screen.width - 80, Screen.height - 40, 80, 30));
 		GUILayout.Label(fpsString);
 		GUILayout.EndArea();
+		GUI.color = color;
 	}
 }

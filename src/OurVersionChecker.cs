@@ -65,6 +65,7 @@ public class OurVersionChecker : MonoBehaviour {
       // whenever the coroutine began waiting.
       if (nowish - startTime > SECONDS_TO_WAIT){
         Debug.Log("BREAKING OUT OF WAITFORWEBRESPONSE AFTER: " + SECONDS_TO_WAIT + " start: " + startTime + " now: " + nowish);
+        ourwww.Dispose();
         AppStates.singleton.VersionCheckComplete(false);
         yield break;
       }
