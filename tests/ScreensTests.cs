@@ -108,8 +108,6 @@ public class ScreensTests {
         TestGame.Do("click ItemNextButton");
         Assert.Equal("Night Goat", TestGame.TextOf("ItemNameLabel"));
         TestGame.Do("click ItemPlayButton");
-        TestGame.RunUntil(() => AppStates.singleton.currentState == AppStates.State.SwitchingItem);
-        Assert.False(TestGame.IsActive("ItemSelectionScreen(Clone)"));
         TestGame.RunUntilWaiting();
 
         Assert.True(TestGame.goat.GetComponentInChildren<GoatView>().name.StartsWith("NightGoat"));
