@@ -80,7 +80,7 @@ namespace Wellezo.Dravalin
 				}
 
 				// form.headers hands out a new copy on each read, so the form's headers and these
-				// go into one copy, which becomes this.headers and goes out with the form's data.
+				// go into one copy, which becomes this.headers; CreateRequest sends it with the form.
 				Dictionary<string, string> formHeaders = form.headers;
 				if (this.headers != null) {
 					
@@ -91,7 +91,7 @@ namespace Wellezo.Dravalin
 				}
 				this.headers = formHeaders;
 
-				this.InternalStartRequest(this.url, form.data, onComplete);
+				this.InternalStartRequest(this.url, null, form, onComplete);
 
 			} else {
 				this.InternalStartRequest(this.url, null, onComplete);
@@ -163,7 +163,7 @@ namespace Wellezo.Dravalin
 		
 		private void CreateRequest() {
 			if(this.internalForm != null) {
-				request = new WWW(this.internalUrl, this.internalForm);
+				request = new WWW(this.internalUrl, this.internalForm.data, this.headers);
 			} else {
 				request = new WWW(this.internalUrl, this.internalData, this.headers);
 			}
