@@ -227,7 +227,7 @@ namespace Wellezo.Dravalin
 						
 						// Any completed request without an error is reported as 200; the real HTTP
 						// status is not read.
-						response.statusCode	= (int) 200;
+						response.statusCode	= 200;
 						response.data 		= this.request.text;
 						
 						Headers	headers 	= new Headers();
@@ -240,7 +240,7 @@ namespace Wellezo.Dravalin
 						
 					} else {
 						
-						response.statusCode	= (int) 0;
+						response.statusCode	= 0;
 						response.exception 	= new Exception(this.request.error);
 						
 						Debug.LogError("WWW error: " + this.request.error);
@@ -249,7 +249,7 @@ namespace Wellezo.Dravalin
 				} else {
 					
 					// Reached only through the timeout break, while the request is still running.
-					response.statusCode	= (int) 0;
+					response.statusCode	= 0;
 					response.exception	= new TimeoutException();
 				}
 			} catch (Exception e) {
