@@ -71,7 +71,7 @@ public class EconomyTests {
             || config.IsInPlayTest());
         Assert.Equal(20, config.VirtualTransactionsMaxBatchSize());
         Assert.Equal(60000, config.TransactionSenderInterval());
-        Assert.Equal(60000, config.EventSerderInterval());
+        Assert.Equal(60000, config.EventSenderInterval());
         Assert.Equal(5, config.VirtualTransactionsQueueSendTrigger());
         Assert.Equal(3, config.TrackLogCountMaxBatchSize());
         Assert.Equal(5000, config.TrackLogCountSenderInterval());
@@ -96,7 +96,7 @@ public class EconomyTests {
         Assert.True(config.RetryRealMoneyPurchases());
         Assert.Equal(42, config.VirtualTransactionsMaxBatchSize());
         Assert.Equal(90000, config.TransactionSenderInterval());
-        Assert.Equal(7, config.EventSerderInterval());
+        Assert.Equal(7, config.EventSenderInterval());
         Assert.Equal(5, config.VirtualTransactionsQueueSendTrigger());
         Assert.Equal(3, config.TrackLogCountMaxBatchSize());
     }

@@ -32,7 +32,7 @@ namespace Economy
 		private bool EventTrackingEnabled()
 		{
 			bool isInPlayTest = EconomyManager.GetInstance().IsInPlayTest();
-			bool isEventSendingInterval = EconomyConfiguration.GetInstance().GameConfig.EventSerderInterval() >= 0;
+			bool isEventSendingInterval = EconomyConfiguration.GetInstance().GameConfig.EventSenderInterval() >= 0;
 			
 			return isEventSendingInterval && !isInPlayTest;
 		}

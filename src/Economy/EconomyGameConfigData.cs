@@ -80,7 +80,7 @@ namespace Economy
 		/// <summary>
 		/// A negative interval turns off event tracking in EconomyEventManager.
 		/// </summary>
-		public long EventSerderInterval()
+		public long EventSenderInterval()
 		{
 			return DictionaryUtils.OptLong(rawData,JsonFields.EVENT_SEND_INTERVAL,DefaultRuntimeValues.PERIODIC_EVENT_SENDER_INTERVAL);
 		}
