@@ -55,9 +55,9 @@ public class Character : MonoBehaviour, IResettable
 		}
 		set
 		{
-			Character.Direction currentDirection = this._currentDirection;
+			Character.Direction oldDirection = this._currentDirection;
 			this._currentDirection = value;
-			this.HandleCharacterChangedDirection(this._currentDirection, currentDirection);
+			this.HandleCharacterChangedDirection(this._currentDirection, oldDirection);
 		}
 	}
 
@@ -346,34 +346,34 @@ public class Character : MonoBehaviour, IResettable
 		{
 			// Effective jump length counts horizontal tiles plus the height difference, minus one,
 			// and is never below 1. Example: 2 tiles across with a 3-level drop gives 2+3-1 = 4.
-			int num = Mathf.Max(1, this.tileJumpDistance + Mathf.Abs(this.prevAltitude - this.targetAltitude) - 1);
+			int jumpLength = Mathf.Max(1, this.tileJumpDistance + Mathf.Abs(this.prevAltitude - this.targetAltitude) - 1);
 			// Sublinear growth keeps long jumps from scaling linearly. For length 4, impulse is
 			// multiplied by 4^0.28 ≈ 1.47 and frame count by 4^0.6 ≈ 2.3.
-			float num2 = Mathf.Pow((float)num, 0.28f);
-			float num3 = Mathf.Pow((float)num, 0.6f);
-			float num4;
+			float forceScale = Mathf.Pow(jumpLength, 0.28f);
+			float frameScale = Mathf.Pow(jumpLength, 0.6f);
+			float force;
 			if (state == Character.State.JumpingFlat)
 			{
-				num4 = this.jumpFlatForce;
+				force = this.jumpFlatForce;
 				this.jumpFrameCount = this.stateFixedUpdateDurations.jumpFlat;
 			}
-			else if ((float)num > 1.1f)
+			else if (jumpLength > 1.1f)
 			{
-				num4 = this.jumpBigForce;
+				force = this.jumpBigForce;
 				this.jumpFrameCount = this.stateFixedUpdateDurations.jump;
 			}
 			else
 			{
-				num4 = ((state == Character.State.JumpingUp) ? this.jumpUpForce : this.jumpDownForce);
+				force = ((state == Character.State.JumpingUp) ? this.jumpUpForce : this.jumpDownForce);
 				this.jumpFrameCount = this.stateFixedUpdateDurations.jump;
 			}
-			num4 *= num2;
-			this.jumpFrameCount = Mathf.RoundToInt((float)this.jumpFrameCount * num3);
-			this.movVertical = num4;
+			force *= forceScale;
+			this.jumpFrameCount = Mathf.RoundToInt(this.jumpFrameCount * frameScale);
+			this.movVertical = force;
 			// Gravity is chosen so the upward impulse returns to zero height over the scaled frame
 			// count. Example: a force of 0.1 with 60 frames gives 0.2/59 per frame. If
 			// jumpFrameCount rounds to 1, this divides by zero.
-			this.movGravity = 2f * num4 / (float)(this.jumpFrameCount - 1);
+			this.movGravity = 2f * force / (this.jumpFrameCount - 1);
 		}
 	}
 
@@ -387,49 +387,49 @@ public class Character : MonoBehaviour, IResettable
 		// This probes the tile five steps along the direction, with altitude projected by the same
 		// amount. Every direction moves Y together with X or Z, matching the diagonal isometric
 		// stepping.
-		int num = 5;
-		int num2 = this.worldX;
-		int num3 = this.worldY;
-		int num4 = this.worldZ;
+		int probeDistance = 5;
+		int x = this.worldX;
+		int y = this.worldY;
+		int z = this.worldZ;
 		if (this.currentDirection == Character.Direction.UpLeft)
 		{
-			num4 += num;
-			num3 += num;
+			z += probeDistance;
+			y += probeDistance;
 		}
 		else if (this.currentDirection == Character.Direction.UpRight)
 		{
-			num2 += num;
-			num3 += num;
+			x += probeDistance;
+			y += probeDistance;
 		}
 		else if (this.currentDirection == Character.Direction.DownLeft)
 		{
-			num2 -= num;
-			num3 -= num;
+			x -= probeDistance;
+			y -= probeDistance;
 		}
 		else if (this.currentDirection == Character.Direction.DownRight)
 		{
-			num4 -= num;
-			num3 -= num;
+			z -= probeDistance;
+			y -= probeDistance;
 		}
 		// A negative X or Z coordinate forces a landing regardless of whether a tile exists there.
 		// In that case targetTile may be null, and the altitude stays at the projected value.
-		bool flag = this.worldX < 0 || this.worldZ < 0;
-		TileLogic tileAt = GameController.singleton.level.GetTileAt(num2, num4);
-		if (tileAt != null && tileAt.safe || flag)
+		bool forceLanding = this.worldX < 0 || this.worldZ < 0;
+		TileLogic tileAt = GameController.singleton.level.GetTileAt(x, z);
+		if (tileAt != null && tileAt.safe || forceLanding)
 		{
-			int num5 = num3;
+			int altitude = y;
 			if (tileAt != null)
 			{
-				num5 = GameController.singleton.level.GetAltitudeAt(num2, num4);
+				altitude = GameController.singleton.level.GetAltitudeAt(x, z);
 			}
 			// Only landings within 10 levels of the projected altitude are accepted, which is the
 			// same band JumpToNextValidTileInDirection uses.
-			if ((num5 > num3 - 10 && num5 < num3 + 10) || flag)
+			if ((altitude > y - 10 && altitude < y + 10) || forceLanding)
 			{
 				this.targetTile = tileAt;
-				this.targetAltitude = num5;
-				this.prevAltitude = num5;
-				this.worldY = num5;
+				this.targetAltitude = altitude;
+				this.prevAltitude = altitude;
+				this.worldY = altitude;
 				// The state is assigned directly rather than through SetState. This avoids
 				// resetting the elapsed counter and recomputing jump physics, and it sends no view
 				// notification for this switch.
@@ -449,7 +449,7 @@ public class Character : MonoBehaviour, IResettable
 				// This solves y = ½·g·t² for g, so the character drops from its current height to
 				// the landing altitude in exactly the remaining half-jump frames. Example:
 				// dropping 3 units over 30 frames gives g = 6/900.
-				this.movGravity = 2f * (localPosition.y - (float)num5) / (float)(this._elapsedStateFixedUpdates * this._elapsedStateFixedUpdates);
+				this.movGravity = 2f * (localPosition.y - altitude) / (this._elapsedStateFixedUpdates * this._elapsedStateFixedUpdates);
 				this.movVertical = 0f;
 			}
 		}
@@ -463,56 +463,48 @@ public class Character : MonoBehaviour, IResettable
 		}
 		if (this._currentState != Character.State.Idle && this._currentState != Character.State.Sleeping)
 		{
-			Debug.LogError(string.Concat(new object[]
-			{
-				this,
-				" cannot move in direction ",
-				direction,
-				" because it is currently ",
-				this._currentState
-			}), base.gameObject);
+			Debug.LogError(this + " cannot move in direction " + direction + " because it is currently " + this._currentState, base.gameObject);
 		}
 		else
 		{
 			this.currentDirection = direction;
 			int x = this.worldX;
-			int num = this.worldY;
+			int y = this.worldY;
 			int z = this.worldZ;
 			TileLogic tileLogic = null;
-			int num2 = num;
+			int altitude = y;
 			this.tileJumpDistance = 0;
-			int num3 = 10;
 			// The search walks up to 10 tiles and stops at the first safe tile whose altitude lies
 			// within 10 levels of the projected height. A safe tile outside that band is cleared
 			// so the search continues past it.
-			while ((tileLogic == null || !tileLogic.safe) && this.tileJumpDistance < num3)
+			while ((tileLogic == null || !tileLogic.safe) && this.tileJumpDistance < MAX_JUMP_SEARCH_DISTANCE)
 			{
 				if (direction == Character.Direction.UpLeft)
 				{
 					z++;
-					num++;
+					y++;
 				}
 				else if (direction == Character.Direction.UpRight)
 				{
 					x++;
-					num++;
+					y++;
 				}
 				else if (direction == Character.Direction.DownLeft)
 				{
 					x--;
-					num--;
+					y--;
 				}
 				else if (direction == Character.Direction.DownRight)
 				{
 					z--;
-					num--;
+					y--;
 				}
 				this.tileJumpDistance++;
 				tileLogic = GameController.singleton.level.GetTileAt(x, z);
 				if (tileLogic != null && tileLogic.safe)
 				{
-					num2 = GameController.singleton.level.GetAltitudeAt(x, z);
-					if (num2 <= num - 10 || num2 >= num + 10)
+					altitude = GameController.singleton.level.GetAltitudeAt(x, z);
+					if (altitude <= y - 10 || altitude >= y + 10)
 					{
 						tileLogic = null;
 					}
@@ -521,13 +513,13 @@ public class Character : MonoBehaviour, IResettable
 			if (tileLogic != null && tileLogic.safe)
 			{
 				this.targetTile = tileLogic;
-				this.targetAltitude = num2;
+				this.targetAltitude = altitude;
 				this.prevAltitude = this.worldY;
-				if (num2 == this.worldY && this.tileJumpDistance == 1)
+				if (altitude == this.worldY && this.tileJumpDistance == 1)
 				{
 					this.SetState(Character.State.PreparingForJumpFlat);
 				}
-				else if (num2 > this.worldY)
+				else if (altitude > this.worldY)
 				{
 					this.SetState(Character.State.PreparingForJumpUp);
 				}
@@ -543,22 +535,22 @@ public class Character : MonoBehaviour, IResettable
 				// JumpWithoutTarget at mid-jump.
 				this.targetTile = null;
 				this.prevAltitude = this.worldY;
-				this.tileJumpDistance = num3;
+				this.tileJumpDistance = MAX_JUMP_SEARCH_DISTANCE;
 				if (direction == Character.Direction.UpLeft || direction == Character.Direction.UpRight)
 				{
-					this.targetAltitude = this.worldY + num3;
+					this.targetAltitude = this.worldY + MAX_JUMP_SEARCH_DISTANCE;
 					this.SetState(Character.State.PreparingForJumpUp);
 				}
 				else
 				{
-					this.targetAltitude = this.worldY - num3;
+					this.targetAltitude = this.worldY - MAX_JUMP_SEARCH_DISTANCE;
 					this.SetState(Character.State.PreparingForJumpDown);
 				}
 			}
-			int num4 = Mathf.Abs(this.prevAltitude - this.targetAltitude);
+			int verticalDistance = Mathf.Abs(this.prevAltitude - this.targetAltitude);
 			// The returned values are horizontal tiles, vertical levels, and their sum. A None
 			// direction or a refused move returns all zeros.
-			return new JumpDistance(this.tileJumpDistance, num4, this.tileJumpDistance + num4);
+			return new JumpDistance(this.tileJumpDistance, verticalDistance, this.tileJumpDistance + verticalDistance);
 		}
 		return new JumpDistance(0, 0, 0);
 	}
@@ -571,24 +563,17 @@ public class Character : MonoBehaviour, IResettable
 		}
 		if (this._currentState != Character.State.Idle && this._currentState != Character.State.Sleeping)
 		{
-			Debug.LogWarning(string.Concat(new object[]
-			{
-				this,
-				" cannot move in direction ",
-				direction,
-				" because it is currently ",
-				this._currentState
-			}), base.gameObject);
+			Debug.LogWarning(this + " cannot move in direction " + direction + " because it is currently " + this._currentState, base.gameObject);
 		}
 		else
 		{
 			this.currentDirection = direction;
 			int x = this.worldX;
-			int num = this.worldZ;
+			int z = this.worldZ;
 			this.prevAltitude = this.worldY;
 			if (direction == Character.Direction.UpLeft)
 			{
-				num++;
+				z++;
 			}
 			else if (direction == Character.Direction.UpRight)
 			{
@@ -600,15 +585,15 @@ public class Character : MonoBehaviour, IResettable
 			}
 			else if (direction == Character.Direction.DownRight)
 			{
-				num--;
+				z--;
 			}
 			this.tileJumpDistance = 1;
-			TileLogic tileAt = GameController.singleton.level.GetTileAt(x, num);
+			TileLogic tileAt = GameController.singleton.level.GetTileAt(x, z);
 			if (tileAt == null)
 			{
 				// With no tile in the way, a decreasing coordinate is treated as one level down
 				// and an increasing one as one level up.
-				if (x < this.worldX || num < this.worldZ)
+				if (x < this.worldX || z < this.worldZ)
 				{
 					this.targetAltitude = this.worldY - 1;
 					this.SetState(Character.State.PreparingForJumpDown);
@@ -621,24 +606,24 @@ public class Character : MonoBehaviour, IResettable
 			}
 			else
 			{
-				int num2 = GameController.singleton.level.GetAltitudeAt(x, num);
+				int altitude = GameController.singleton.level.GetAltitudeAt(x, z);
 				// A neighbour more than one level above is a wall, so no state change or target is
 				// set and the character stays put. The direction has already changed, though.
-				if (num2 <= this.worldY + 1)
+				if (altitude <= this.worldY + 1)
 				{
 					this.targetTile = tileAt;
-					if (num2 > this.worldY)
+					if (altitude > this.worldY)
 					{
 						// Because of the guard above, this condition is always true here, so the
 						// target is always worldY+1.
-						this.targetAltitude = ((num2 != this.worldY + 1) ? (this.worldY + 1) : num2);
+						this.targetAltitude = ((altitude != this.worldY + 1) ? (this.worldY + 1) : altitude);
 						this.SetState(Character.State.PreparingForJumpUp);
 					}
-					else if (num2 < this.worldY)
+					else if (altitude < this.worldY)
 					{
 						// By default every drop is simplified to one level. The true altitude is
 						// used only when simplification is off and the drop is at most 10 levels.
-						this.targetAltitude = ((num2 >= this.worldY - 10 && !this.simplifyBigJumpDown) ? num2 : (this.worldY - 1));
+						this.targetAltitude = ((altitude >= this.worldY - 10 && !this.simplifyBigJumpDown) ? altitude : (this.worldY - 1));
 						this.SetState(Character.State.PreparingForJumpDown);
 					}
 					else
@@ -660,17 +645,17 @@ public class Character : MonoBehaviour, IResettable
 	{
 		Transform transform = base.transform;
 		Vector3 localPosition = transform.localPosition;
-		localPosition.x = (float)x;
-		localPosition.y = (float)y;
-		localPosition.z = (float)z;
+		localPosition.x = x;
+		localPosition.y = y;
+		localPosition.z = z;
 		if (!FeatureFlags.GAMEPLAY_GLOBAL_SPACE)
 		{
 			int worldChunkX = GameController.singleton.level.worldChunkX;
 			int worldChunkY = GameController.singleton.level.worldChunkY;
 			int worldChunkZ = GameController.singleton.level.worldChunkZ;
-			localPosition.x -= (float)(worldChunkX * Chunk.sizeRight);
-			localPosition.y -= (float)(worldChunkY * Chunk.height);
-			localPosition.z -= (float)(worldChunkZ * Chunk.sizeLeft);
+			localPosition.x -= worldChunkX * Chunk.sizeRight;
+			localPosition.y -= worldChunkY * Chunk.height;
+			localPosition.z -= worldChunkZ * Chunk.sizeLeft;
 		}
 		transform.localPosition = localPosition;
 		this.worldX = x;
@@ -724,63 +709,63 @@ public class Character : MonoBehaviour, IResettable
 		{
 			// Each frame the character advances horizontally by distance/frames and vertically by
 			// the altitude delta/frames. The impulse (movVertical) adds the arc on top of this.
-			float num = (float)this.tileJumpDistance / (float)this.jumpFrameCount;
-			Vector3 a = Vector3.zero;
+			float stepDistance = (float)this.tileJumpDistance / this.jumpFrameCount;
+			Vector3 step = Vector3.zero;
 			if (this.currentDirection == Character.Direction.UpLeft)
 			{
-				a.z += num;
+				step.z += stepDistance;
 			}
 			else if (this.currentDirection == Character.Direction.UpRight)
 			{
-				a.x += num;
+				step.x += stepDistance;
 			}
 			else if (this.currentDirection == Character.Direction.DownLeft)
 			{
-				a.x -= num;
+				step.x -= stepDistance;
 			}
 			else if (this.currentDirection == Character.Direction.DownRight)
 			{
-				a.z -= num;
+				step.z -= stepDistance;
 			}
-			a.y = (float)(this.targetAltitude - this.prevAltitude) / (float)this.jumpFrameCount;
-			this.accumulatedRootMovement += a;
+			step.y = (float)(this.targetAltitude - this.prevAltitude) / this.jumpFrameCount;
+			this.accumulatedRootMovement += step;
 			if (this._currentState == Character.State.JumpWithoutTarget)
 			{
 				this.movVertical = 0f;
 			}
-			Vector3 vector = base.transform.localPosition;
-			vector += a;
-			vector.y += this.movVertical;
+			Vector3 position = base.transform.localPosition;
+			position += step;
+			position.y += this.movVertical;
 			this._jumpOffsetY += this.movVertical;
 			this.movVertical -= this.movGravity;
-			base.transform.localPosition = vector;
-			bool flag = false;
+			base.transform.localPosition = position;
+			bool crossedUnit = false;
 			// Integer world coordinates update whenever the fractional accumulation passes a whole
 			// unit. Any remainder is settled when the jump finishes.
 			if (this.accumulatedRootMovement.x <= -1f || this.accumulatedRootMovement.x >= 1f)
 			{
-				flag = true;
-				int num2 = Mathf.RoundToInt(this.accumulatedRootMovement.x);
-				this.accumulatedRootMovement.x = this.accumulatedRootMovement.x - (float)num2;
-				this.worldX += num2;
+				crossedUnit = true;
+				int whole = Mathf.RoundToInt(this.accumulatedRootMovement.x);
+				this.accumulatedRootMovement.x = this.accumulatedRootMovement.x - whole;
+				this.worldX += whole;
 			}
 			if (this.accumulatedRootMovement.y <= -1f || this.accumulatedRootMovement.y >= 1f)
 			{
-				flag = true;
-				int num3 = Mathf.RoundToInt(this.accumulatedRootMovement.y);
-				this.accumulatedRootMovement.y = this.accumulatedRootMovement.y - (float)num3;
-				this.worldY += num3;
+				crossedUnit = true;
+				int whole = Mathf.RoundToInt(this.accumulatedRootMovement.y);
+				this.accumulatedRootMovement.y = this.accumulatedRootMovement.y - whole;
+				this.worldY += whole;
 			}
 			if (this.accumulatedRootMovement.z <= -1f || this.accumulatedRootMovement.z >= 1f)
 			{
-				flag = true;
-				int num4 = Mathf.RoundToInt(this.accumulatedRootMovement.z);
-				this.accumulatedRootMovement.z = this.accumulatedRootMovement.z - (float)num4;
-				this.worldZ += num4;
+				crossedUnit = true;
+				int whole = Mathf.RoundToInt(this.accumulatedRootMovement.z);
+				this.accumulatedRootMovement.z = this.accumulatedRootMovement.z - whole;
+				this.worldZ += whole;
 			}
 			if (this._currentState == Character.State.JumpWithoutTarget)
 			{
-				if (flag)
+				if (crossedUnit)
 				{
 					this.TryToLandFromTargetlessJump();
 				}
@@ -795,10 +780,10 @@ public class Character : MonoBehaviour, IResettable
 				this.worldY += Mathf.RoundToInt(this.accumulatedRootMovement.y);
 				this.worldZ += Mathf.RoundToInt(this.accumulatedRootMovement.z);
 				this.accumulatedRootMovement = Vector3.zero;
-				vector.x = Mathf.Round(vector.x);
-				vector.y = Mathf.Round(vector.y);
-				vector.z = Mathf.Round(vector.z);
-				base.transform.localPosition = vector;
+				position.x = Mathf.Round(position.x);
+				position.y = Mathf.Round(position.y);
+				position.z = Mathf.Round(position.z);
+				base.transform.localPosition = position;
 				this._jumpOffsetY = 0f;
 				if (this.comicalJumpFreeze)
 				{
@@ -834,10 +819,10 @@ public class Character : MonoBehaviour, IResettable
 			{
 				// CeilToInt on a value of -1 or less gives the whole number of levels fallen this
 				// step. Example: -1.4 becomes -1, leaving -0.4 accumulated.
-				int num5 = Mathf.CeilToInt(this.accumulatedFallY);
-				this.accumulatedFallY -= (float)num5;
-				this.accumulatedFallTiles -= num5;
-				this.worldY += num5;
+				int altitudeChange = Mathf.CeilToInt(this.accumulatedFallY);
+				this.accumulatedFallY -= altitudeChange;
+				this.accumulatedFallTiles -= altitudeChange;
+				this.worldY += altitudeChange;
 				// Falling 10 or more levels kills the character before the floor check runs.
 				if (this.accumulatedFallTiles >= 10)
 				{
@@ -849,9 +834,9 @@ public class Character : MonoBehaviour, IResettable
 					this.SetState(Character.State.Idle);
 					if (this.targetTile != null)
 					{
-						TileLogic tile2 = this.targetTile;
+						TileLogic tile = this.targetTile;
 						this.targetTile = null;
-						this.currentTile = tile2;
+						this.currentTile = tile;
 					}
 				}
 			}
@@ -859,11 +844,11 @@ public class Character : MonoBehaviour, IResettable
 		}
 		else if (this._currentState == Character.State.Sinking)
 		{
-			Vector3 localPosition2 = base.transform.localPosition;
+			Vector3 localPosition = base.transform.localPosition;
 			this.movVertical *= this.sinkingFriction;
-			localPosition2.y += this.movVertical;
+			localPosition.y += this.movVertical;
 			this.movVertical -= this.fallingGravity;
-			base.transform.localPosition = localPosition2;
+			base.transform.localPosition = localPosition;
 			this.accumulatedFallY += this.movVertical;
 			// Sinking decays the velocity by friction each frame and ends in death after 5 units
 			// of accumulated descent.
@@ -885,12 +870,12 @@ public class Character : MonoBehaviour, IResettable
 			// PercentToTargetTile compares distances from the previous and target tiles, not the
 			// true progress along the path. Near either end, the matching tile counts as the
 			// character's tile, and in between it is null.
-			float num = this.PercentToTargetTile();
-			if (num >= 1f - this.targetTileCollisionThreshold)
+			float percent = this.PercentToTargetTile();
+			if (percent >= 1f - this.targetTileCollisionThreshold)
 			{
 				return this.targetTile;
 			}
-			if (num <= this.previousTileCollisionThreshold)
+			if (percent <= this.previousTileCollisionThreshold)
 			{
 				return this.previousTile;
 			}
@@ -908,15 +893,11 @@ public class Character : MonoBehaviour, IResettable
 		{
 			return 1f;
 		}
-		Vector3 position = this._previousTile.transform.position;
-		Vector3 position2 = this._targetTile.transform.position;
-		Vector3 position3 = base.transform.position;
-		Vector3 vector = position3 - position;
-		Vector3 vector2 = position3 - position2;
-		float magnitude = vector.magnitude;
-		float magnitude2 = vector2.magnitude;
+		Vector3 position = base.transform.position;
+		float fromPrevious = (position - this._previousTile.transform.position).magnitude;
+		float toTarget = (position - this._targetTile.transform.position).magnitude;
 		// If the character sits exactly on both tile positions at once, this divides 0 by 0.
-		return magnitude / (magnitude + magnitude2);
+		return fromPrevious / (fromPrevious + toTarget);
 	}
 
 	public bool IsMoving()
@@ -936,8 +917,7 @@ public class Character : MonoBehaviour, IResettable
 	{
 		if (SettingsScreen.SfxEnabled && soundSourceArray != null && soundSourceArray.Length > 0)
 		{
-			int num = UnityEngine.Random.Range(0, soundSourceArray.Length);
-			AudioSource audioSource = soundSourceArray[num];
+			AudioSource audioSource = soundSourceArray[UnityEngine.Random.Range(0, soundSourceArray.Length)];
 			if (audioSource != null)
 			{
 				audioSource.Play();
@@ -965,7 +945,7 @@ public class Character : MonoBehaviour, IResettable
 		this.viewReplacement = base.GetComponent<ViewReplacement>();
 		if (this.viewReplacement != null)
 		{
-			this.viewReplacement.OnViewChanged += new Action<GameObject, GameObject>(this.HandleOnViewChanged);
+			this.viewReplacement.OnViewChanged += this.HandleOnViewChanged;
 			this._characterView = this.viewReplacement.viewReference.GetComponent<CharacterView>();
 			if (this._characterView != null)
 			{
@@ -978,7 +958,7 @@ public class Character : MonoBehaviour, IResettable
 	{
 		if (this.viewReplacement != null)
 		{
-			this.viewReplacement.OnViewChanged -= new Action<GameObject, GameObject>(this.HandleOnViewChanged);
+			this.viewReplacement.OnViewChanged -= this.HandleOnViewChanged;
 		}
 		if (this._characterView != null)
 		{
