@@ -12,7 +12,7 @@ public class FlagpoleOffscreenText : MonoBehaviour
 		{
 			lastAltitude = GameController.singleton.goat.worldY;
 			// Rounds to the nearest 10, except that altitudes from 65 to 85 all show 75.
-			int roundedAlt = Mathf.RoundToInt((float)lastAltitude / 10.0f) * 10;
+			int roundedAlt = Mathf.RoundToInt(lastAltitude / 10.0f) * 10;
 			if (lastAltitude >= 65 && lastAltitude <= 85)
 			{
 				roundedAlt = 75;

@@ -164,7 +164,7 @@ public class OurVersionChecker : MonoBehaviour {
       // All these getters return an empty string until a result with minimum_version has been
       // parsed.
       if (result != null && result["minimum_version"] != null) {
-        return (string)result["minimum_version"]["version"];
+        return result["minimum_version"]["version"];
       }
       return string.Empty;
     }
@@ -173,7 +173,7 @@ public class OurVersionChecker : MonoBehaviour {
   public string Title {
     get {
       if (result != null && result["minimum_version"] != null) {
-        return (string)result["minimum_version"]["title"];
+        return result["minimum_version"]["title"];
       }
       return string.Empty;
     }
@@ -182,7 +182,7 @@ public class OurVersionChecker : MonoBehaviour {
   public string Description {
     get {
       if (result != null && result["minimum_version"] != null) {
-        return (string)result["minimum_version"]["description"];
+        return result["minimum_version"]["description"];
       }
       return string.Empty;
     }
@@ -191,7 +191,7 @@ public class OurVersionChecker : MonoBehaviour {
   public string ButtonText {
     get {
       if (result != null && result["minimum_version"] != null) {
-        return (string)result["minimum_version"]["buttontext"];
+        return result["minimum_version"]["buttontext"];
       }
       return string.Empty;
     }
@@ -201,7 +201,7 @@ public class OurVersionChecker : MonoBehaviour {
     get {
       // Only the android_url entry is read, and only when a url object exists.
       if (result != null && result["minimum_version"] != null && result["minimum_version"]["url"] != null) {
-        return (string)result["minimum_version"]["url"]["android_url"];
+        return result["minimum_version"]["url"]["android_url"];
       }
       return string.Empty;
     }

@@ -46,8 +46,8 @@ public class VALRALINAchievement {
 		
 		if(values.ContainsKey(identifier)){
 			List<string> entry = values[identifier];
-			name = (string)entry[0];
-			description = (string)entry[1];
+			name = entry[0];
+			description = entry[1];
 		}
 	}
 }
