@@ -140,9 +140,7 @@ public class Level : MonoBehaviour
             int tileX = worldX % Chunk.sizeRight;
             int tileZ = worldZ % Chunk.sizeLeft;
 
-            TileLogic t = c.tileGrid [tileX][tileZ];
-
-            return t;
+            return c.tileGrid [tileX][tileZ];
 		}
 
 		return null;
@@ -631,11 +629,9 @@ public class Level : MonoBehaviour
 
         // This filter must match the one used for the total, or the roll can run past every
         // prefab.
-        bool singleNonWaterChunkGrid = worldX == 0 && worldZ == 0;
-
         for(int i=0; i<chunkPrefabsLen; ++i)
         {
-            if(singleNonWaterChunkGrid != chunkPrefabs[i].canBeFirstChunk) continue;
+            if(isFirstChunk != chunkPrefabs[i].canBeFirstChunk) continue;
 
             if(rndValue < work_chunkIncidences[i])
             {
@@ -707,18 +703,18 @@ public class Level : MonoBehaviour
     Chunk InstantiateChunkFromPrefab(Chunk prefab)
 	{
 		Stack<Chunk> pool = GetPoolForPrefab(prefab); 
-		Chunk r = null;
+		Chunk chunk = null;
 		if (pool.Count > 0) {
-			r = pool.Pop();
+			chunk = pool.Pop();
 		} else {
-			r = GameObject.Instantiate(prefab) as Chunk;
+			chunk = GameObject.Instantiate(prefab) as Chunk;
 
 			//If we don't have a ref, when it is recycled we won't know which of the pools to put it in, which excludes the major goal of pooling
-			r.prefabRef = prefab;
+			chunk.prefabRef = prefab;
 		}
-		r.gameObject.SetActive (true);
-		r.DoReuse ();
-		return r;
+		chunk.gameObject.SetActive (true);
+		chunk.DoReuse ();
+		return chunk;
 	}
 
 	/// <summary>
