@@ -123,8 +123,8 @@ public class AppStates : MonoBehaviour {
         Debug.Log ("SetState: " + newState);
 
         // the offscreen flag indicator is only shown during gameplay
-        if (flagpoleOffscreenTexture != null) {
-            flagpoleOffscreenTexture.gameObject.SetActive (newState == State.Gameplay);
+        if (flagpoleOffscreenText != null) {
+            flagpoleOffscreenText.gameObject.SetActive (newState == State.Gameplay);
         }
 
         // Hiding first means only the new state's screen is visible; states that assign no screen
@@ -192,7 +192,7 @@ public class AppStates : MonoBehaviour {
             Instantiate(Resources.Load(itemsAndTilesPrefab, typeof(GameObject)));
         } else if (newState == State.LoadRangeFlagCamera) {
             GameObject flagpoleOffscreen = Instantiate(Resources.Load(rangeFlagPrefab, typeof(GameObject))) as GameObject;
-            flagpoleOffscreenTexture = flagpoleOffscreen.GetComponent<FlagpoleOffscreenText>();
+            flagpoleOffscreenText = flagpoleOffscreen.GetComponent<FlagpoleOffscreenText>();
         } else if (newState == State.LoadGoat) {
             GameObject go = Instantiate(Resources.Load(goatPrefab, typeof(GameObject))) as GameObject;
             _goat = go.GetComponent<Goat>();
@@ -293,7 +293,7 @@ public class AppStates : MonoBehaviour {
         }
     }
 
-    private FlagpoleOffscreenText flagpoleOffscreenTexture;
+    private FlagpoleOffscreenText flagpoleOffscreenText;
 
     private void Update() {
 

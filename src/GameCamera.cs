@@ -65,8 +65,8 @@ public class GameCamera : MonoBehaviour {
 				float end = goat.targetTile.transform.position.y;
 				// Jump progress is shifted to run from -0.5 to 0.5, so mapped runs from -1 to 1
 				// and is 0 halfway through the jump.
-				float num = ((float)goat.elapsedStateFixedUpdates / (float)goat.JumpFrameCount) - 0.5f;
-				float mapped = num * 2.0f;
+				float progress = ((float)goat.elapsedStateFixedUpdates / goat.JumpFrameCount) - 0.5f;
+				float mapped = progress * 2.0f;
 				goatpos.y = start * ( 1.0f - mapped ) + end * mapped;
 			}
 			myTransform.position = Vector3.Lerp( myTransform.position, goatpos, Time.deltaTime * lerpSpeed); 

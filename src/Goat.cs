@@ -507,10 +507,10 @@ public class Goat : Character
 		}
 		else
 		{
-			int a = GameController.singleton.level.GetAltitudeAt(worldX, worldZ);
+			int altitude = GameController.singleton.level.GetAltitudeAt(worldX, worldZ);
 
 			// Instant loss of game - ice tile. Needs cloud tombstone
-			if(a < 0)
+			if(altitude < 0)
 			{
 				tombPosition = tl.transform.position;
 				tileId = "tombstone_cloud";
@@ -524,7 +524,7 @@ public class Goat : Character
 				tileId = "tombstone_cloud";
 			}
 			// Discover as floating above terrain. Looks odd when placed on a 3rd party vertical tile
-			else if(a > worldY + 100)
+			else if(altitude > worldY + 100)
 			{
 				tombPosition.y += 1;
 				tileId = "tombstone_cloud";
@@ -699,10 +699,10 @@ public class Goat : Character
 
 		tile.FireOnPlayerWillEnter(this);
 
-		Pickup p = tile.GetPickup();
+		Pickup pickup = tile.GetPickup();
 		// Set before the jump animation is picked so the chomp or drown variant can play; cleared
 		// again on arrival.
-		willEatGrass = p != null && p is GrassPickup;
+		willEatGrass = pickup != null && pickup is GrassPickup;
 		willDrown = tile.sinks;
 	}
 

@@ -55,14 +55,14 @@ public class HighScorePopup : APopup
             case DeathInfo.DeathBy.Lightning: {
                 // Lightning deaths reuse one cause across tilesets, so the text depends on the
                 // active tileset id.
-                string tsid = TilesetCatalog.singleton.activeTilesetId;
-                Debug.Log("SetDeathInfo: Lightning stuff, tileid: " + tsid);
+                string tilesetId = TilesetCatalog.singleton.activeTilesetId;
+                Debug.Log("SetDeathInfo: Lightning stuff, tileid: " + tilesetId);
 
                 messageText = "Killed by lightning";
-                if (tsid == "temple") {
+                if (tilesetId == "temple") {
                     messageText = "Killed by spikes";
                 }
-                else if (tsid == "blocktoy") {
+                else if (tilesetId == "blocktoy") {
                     messageText = "Killed by crushing block";
                 }
             }

@@ -98,8 +98,8 @@ public class OurEconomyListener : EconomyListener {
 		this.onComplete = onComplete;
 	}
 
-	public void setOnRestoreComplete(Action<bool, string> oRC) {
-		onRestoreComplete = oRC;
+	public void setOnRestoreComplete(Action<bool, string> onRestoreComplete) {
+		this.onRestoreComplete = onRestoreComplete;
 	}
 
 	public void OnPurchasePendingApproval(string itemSku) {

@@ -13,15 +13,15 @@ public class RequiresUpdateScreen : MonoBehaviour {
 	void Start () {
 		Debug.Log("RequiresUpdateScreen start called");
 		string title = OurVersionChecker.singleton.Title;
-		string desc = OurVersionChecker.singleton.Description;
-		string ubt = OurVersionChecker.singleton.ButtonText;
-		string surl = OurVersionChecker.singleton.NewURL;
-		string vers = OurVersionChecker.singleton.NewVersion;
-		Debug.Log("RequiresUpdateScreen.start version: " + vers + " title: " + title + " buttontext: " + ubt + " newurl: " + surl);
+		string description = OurVersionChecker.singleton.Description;
+		string buttonText = OurVersionChecker.singleton.ButtonText;
+		string newUrl = OurVersionChecker.singleton.NewURL;
+		string newVersion = OurVersionChecker.singleton.NewVersion;
+		Debug.Log("RequiresUpdateScreen.start version: " + newVersion + " title: " + title + " buttontext: " + buttonText + " newurl: " + newUrl);
 
 		titleLabel.text = title;
-		descriptionLabel.text = desc;
-		upgradeButtonLabel.text = ubt;
+		descriptionLabel.text = description;
+		upgradeButtonLabel.text = buttonText;
 	}
 
 	public void HandleUpdateButtonPressed() {

@@ -68,15 +68,15 @@ public event Action<SettingsScreen> OnBack;
 	
 	public void FrameRateButtonPressed () {
 		// Cycles 30 -> 60 -> 20 -> 30; any other value resets to 30.
-		int r = AppStates.singleton.frameRate;
-		if (r == 30) {
-			r = 60;
-		} else if (r == 60) {
-			r = 20;
+		int frameRate = AppStates.singleton.frameRate;
+		if (frameRate == 30) {
+			frameRate = 60;
+		} else if (frameRate == 60) {
+			frameRate = 20;
 		} else {
-			r = 30;
+			frameRate = 30;
 		}
-		AppStates.singleton.frameRate = r;
+		AppStates.singleton.frameRate = frameRate;
 		UpdateFrameRateButton();
 	}
 

@@ -7,8 +7,8 @@ public class SimpleRotate : MonoBehaviour {
 	public bool randomRange;
 	public Vector2 rRange;
 	private Transform myTransform;
-	private Vector3 randRot;
-	private float r;
+	private Vector3 appliedRotation;
+	private float startDelay;
 
 	void Awake () 
 	{
@@ -17,28 +17,28 @@ public class SimpleRotate : MonoBehaviour {
 		// copies.
 		if (randomRange) 
 		{
-			r = Random.Range (rRange.x, rRange.y);
-			randRot = Vector3.zero;
+			startDelay = Random.Range (rRange.x, rRange.y);
+			appliedRotation = Vector3.zero;
 
 			StartCoroutine(wait ());
 		} 
 		else 
 		{
-			randRot = rotateBy;
+			appliedRotation = rotateBy;
 		}
 	}
 
 	IEnumerator wait () 
 	{
-		yield return new WaitForSeconds(r);
+		yield return new WaitForSeconds(startDelay);
 
-		randRot = rotateBy;
+		appliedRotation = rotateBy;
 	}
 
 	void Update () 
 	{
 		// Rotates by a fixed amount per frame, so speed depends on frame rate.
-		myTransform.Rotate (randRot);
+		myTransform.Rotate (appliedRotation);
 
 	}
 }

@@ -8,16 +8,16 @@ public class TileReplacement : MonoBehaviour {
     public string id;
 
     public void Replace() {
-        Transform atx = transform;
-        Transform btx = TilesetCatalog.singleton.Instantiate(id).transform;
+        Transform placeholderTransform = transform;
+        Transform tileTransform = TilesetCatalog.singleton.Instantiate(id).transform;
 
-        btx.SetParent(atx.parent);
-        btx.localPosition = atx.localPosition;
-        btx.localRotation = atx.localRotation;
-        btx.localScale = atx.localScale;
+        tileTransform.SetParent(placeholderTransform.parent);
+        tileTransform.localPosition = placeholderTransform.localPosition;
+        tileTransform.localRotation = placeholderTransform.localRotation;
+        tileTransform.localScale = placeholderTransform.localScale;
 
         // Detached first, so it leaves the chunk's hierarchy before the deferred Destroy runs.
-        atx.SetParent(null);
+        placeholderTransform.SetParent(null);
         Destroy(gameObject);
     }
 }

@@ -24,9 +24,9 @@ public class TileVfxSpawner2 {
 			Pickup tilePickup = tile.GetComponentInChildren<Pickup>();
 			if(tilePickup == null || !tilePickup.blocksTileVfx){
 				GameObject obj = GameObject.Instantiate(playerExitTileVfxPrefab) as GameObject;
-				Transform tileTrans = obj.transform;
-				tileTrans.SetParent(tile.transform, false);
-				tileTrans.localPosition = Vector3.up * 0.5f;
+				Transform vfxTransform = obj.transform;
+				vfxTransform.SetParent(tile.transform, false);
+				vfxTransform.localPosition = Vector3.up * 0.5f;
 			}
 		}
 	}

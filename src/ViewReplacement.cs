@@ -18,15 +18,15 @@ public class ViewReplacement : MonoBehaviour {
             return;
         }
 
-        Transform atx = viewReference.transform;
-        Transform btx = replacement.transform;
+        Transform previousTransform = viewReference.transform;
+        Transform replacementTransform = replacement.transform;
 
         // The local transform is copied while the old view is still parented, so the replacement
         // takes its exact spot.
-        btx.parent = atx.parent;
-        btx.localPosition = atx.localPosition;
-        btx.localRotation = atx.localRotation;
-        btx.localScale = atx.localScale;
+        replacementTransform.parent = previousTransform.parent;
+        replacementTransform.localPosition = previousTransform.localPosition;
+        replacementTransform.localRotation = previousTransform.localRotation;
+        replacementTransform.localScale = previousTransform.localScale;
 
         // Listeners run before the old view is detached and removed, so they can still read it.
         if(OnViewChanged != null) {
@@ -35,7 +35,7 @@ public class ViewReplacement : MonoBehaviour {
 
         // Detaching first keeps the old view out of the parent's hierarchy for the rest of the
         // frame, before the deferred Destroy runs.
-        atx.parent = null;
+        previousTransform.parent = null;
         if(destroyPreviousView) {
             Destroy(viewReference);
         } else {

@@ -8,15 +8,15 @@ public class uvscroll : MonoBehaviour {
 	public float scrollSpeed = 0.01f;
 	public int matID = 1;
 	
-	float i = 0;
+	float offset = 0;
 	
 	private Renderer myRenderer;
 	
 	
 	void Update () {
 		// matID must be a valid index into the renderer's materials, or this throws every frame.
-		myRenderer.materials[matID].SetTextureOffset("_MainTex", new Vector2(i, 0));
-		i += Time.deltaTime * scrollSpeed;
+		myRenderer.materials[matID].SetTextureOffset("_MainTex", new Vector2(offset, 0));
+		offset += Time.deltaTime * scrollSpeed;
 	}
 	
 	void Awake(){
