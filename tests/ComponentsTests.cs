@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 25: the goat's view and bones, the enemy views, the debug keys, materials, periodic tiles
+/// The goat's view and bones, the enemy views, the debug keys, materials, periodic tiles
 /// and the movers, each on its own object as its prefab or caller sets it up.
 /// </summary>
 public class ComponentsTests {

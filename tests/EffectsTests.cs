@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 25: level of detail, fog and ambient light, visual effects, the HUD counters and the
+/// Level of detail, fog and ambient light, visual effects, the HUD counters and the
 /// debug helpers, each on its own object as its prefab or caller sets it up.
 /// </summary>
 public class EffectsTests {

@@ -59,7 +59,7 @@ public class OffersTests {
         Assert.Equal(GameController.State.DeadPostGameUI, TestGame.game.currentState);
     }
 
-    // ---- Job 14: free gift ----
+    // ---- free gift ----
 
     [Fact]
     public void AReadyGiftOpensTheScreenWhoseChestGrantsTheRewardAndSchedulesTheNext() {
@@ -204,7 +204,7 @@ public class OffersTests {
         Assert.False(trial.CanShow());
     }
 
-    // ---- Job 15: free trial ----
+    // ---- free trial ----
 
     /// <summary>After the tenth death the trial offers three goats; the second is tried.</summary>
     static ItemData TryTheSecondGoat() {
@@ -281,7 +281,7 @@ public class OffersTests {
         Assert.Equal(1, pressed);
     }
 
-    // ---- Job 16: progressive offer ----
+    // ---- progressive offer ----
 
     /// <summary>
     /// Boots where the next death brings the progressive offer (its tenth), with coins saved from

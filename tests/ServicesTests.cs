@@ -6,7 +6,7 @@ using UnityEngine;
 using Wellezo.Dravalin;
 using Xunit;
 
-/// <summary>Achievements and leaderboards (job 18) and tracking (job 19).</summary>
+/// <summary>Achievements and leaderboards, and tracking.</summary>
 public class ServicesTests {
     static readonly Dictionary<DeathInfo.DeathBy, string> deathIds = new Dictionary<DeathInfo.DeathBy, string> {
         { DeathInfo.DeathBy.Lightning, "DeathLightning" }, { DeathInfo.DeathBy.Log, "DeathLog" },

@@ -8,7 +8,7 @@ namespace Tests {
         const string Doc = "{ \"name\": \"Go\\\"at\\\\ \\/\\b\\f\\n\\r\\t\\u00e9\\uD83D\\uDE00\", \"level\": 42, \"speed\": -1.5e2, \"ratio\": 0.25,"
             + " \"alive\": true, \"dead\": false, \"items\": [ 1, \"two\", { \"deep\": [ [], {} ] } ], \"empty\": {} }";
 
-        // Job 22: parse, read, write and re-parse, lazy creation, binary form.
+        // Parse, read, write and re-parse, lazy creation, binary form.
         [Fact]
         public void ParsesWritesCreatesLazilyAndSerializes() {
             JSONNode root = JSON.Parse(Doc);

@@ -102,7 +102,7 @@ static class Hops {
 }
 
 public class TilesTests {
-    /// <summary>Job 5: a goat that lands on a crumbling, storm, block-drop storm or water tile dies of it.</summary>
+    /// <summary>A goat that lands on a crumbling, storm, block-drop storm or water tile dies of it.</summary>
     [Theory]
     [InlineData("falling", false, Goat.GoatState.FallingTile, DeathInfo.DeathBy.FallingTile)]
     [InlineData("storm", false, Goat.GoatState.Burnt, DeathInfo.DeathBy.Lightning)]
