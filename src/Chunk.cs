@@ -229,7 +229,6 @@ public class Chunk : MonoBehaviour, IRecyclable {
     }
 
     private void UpdateFlagpole() {
-        int worldY = this.worldY;
         // Flagpoles appear at every 10 up to 50, then at 75, then at every 100; never at 0 or
         // below.
         bool showFlagpole = worldY > 0 && ((worldY <= 50 && worldY % 10 == 0) || worldY == 75 || worldY % 100 == 0);

@@ -147,7 +147,7 @@ public class FreeTrialItemUI : MonoBehaviour {
 		{
 			if( WatchToEarnCoinSpawner.coinsInFlight == 0 || _stateElapsedTime >= 6f )
 			{
-				// Let CBAGroup know that the FreeTrialItemUI is keen to go
+				// Let the HUD know that the FreeTrialItemUI is keen to go
 				if( OnOfferItemPressed != null ) 
 				{
 					OnOfferItemPressed(tryingItem);
@@ -210,7 +210,7 @@ public class FreeTrialItemUI : MonoBehaviour {
 		goatName.text = item.name;
 		priceLabel.text = item.GetLocalizedPrice();
 
-		// Let CBAGroup know that a trial item was selected
+		// Let the HUD know that a trial item was selected
 		if( OnOfferItemPressed != null ) {
 			OnOfferItemPressed(item);
 		}
